@@ -2,19 +2,10 @@ using System;
 using System.Windows.Forms;
 
 
-using InTheHand.WindowsMobile.PocketOutlook.DataAccess;
 using InTheHand.WindowsMobile.PocketOutlook;
-using InTheHand.WindowsMobile.Pim;
 using InTheHand.WindowsMobile.Telephony;
-using InTheHand.WindowsMobile.Telephony.Sms;
-
-using SaHLib;
-using SaHLib.Colors;
 
 using Gfx;
-
-
-using Velmetia.LS.PDA;
 
 namespace BetterSMS
 {

@@ -5,14 +5,11 @@ using System.Windows.Forms;
 using InTheHand.WindowsMobile.PocketOutlook;
 using InTheHand.WindowsMobile.Forms;
 
-using BetterSMS.Message;
 using BetterSMS.ConversationScreen;
 using BetterSMS.Options;
 
 using Gfx;
 using MapiHelper;
-
-using Res = Resources.Resource;
 
 namespace BetterSMS
 {
@@ -260,7 +257,7 @@ namespace BetterSMS
 				{
 					string s = "";
 					if (!GlobalOptions.includeTalks) s += Program.lang.noCalls + " ";
-					switch (GlobalOptions.smsViewFilter)
+					switch ((int)GlobalOptions.smsViewFilter)
 					{
 						case (int)SmsFilter.FROM_ME_MSG: if (s != "") s += ", ";	s += "SMS " + Program.lang.onlyFromMe; break;
 						case (int)SmsFilter.TO_ME_MSG: if (s != "") s += ", "; s += "SMS " + Program.lang.onlyToMe; break;
@@ -1047,7 +1044,7 @@ namespace BetterSMS
 		protected override void OnCommand( IntPtr hWnd, uint wparam, int lparam )
 		{
 			// in case that control notifies form by parent window or it's a standard button
-			if (lparam == (int)newSmsEditor.hwndEdit)
+			if ((IntPtr)lparam == newSmsEditor.hwndEdit)
 			{
 				// The edit box reports changes to its parent through WM_COMMAND, with the notify
 				// code in the high word of wparam.

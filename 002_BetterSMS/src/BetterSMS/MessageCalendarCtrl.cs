@@ -548,6 +548,15 @@ namespace BetterSMS {
             base.OnPaint(pe);
         }
 
+        /// <summary>
+        /// Desktop Windows Forms takes the arrow keys for moving between controls unless the
+        /// control asks for them.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            return (keyData >= Keys.Left && keyData <= Keys.Down) || base.IsInputKey(keyData);
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             switch (e.KeyCode)

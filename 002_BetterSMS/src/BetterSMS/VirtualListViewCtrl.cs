@@ -666,6 +666,15 @@ namespace BetterSMS
         }
 
         /// <summary>
+        /// Desktop Windows Forms takes the arrow keys for moving between controls unless the
+        /// control asks for them.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            return (keyData >= Keys.Left && keyData <= Keys.Down) || base.IsInputKey(keyData);
+        }
+
+        /// <summary>
         /// Left empty so the background is not erased before the off-screen image is drawn, which
         /// would flicker.
         /// </summary>

@@ -44,9 +44,9 @@ namespace BetterSMS.Links
 
         private void menuItemEmail_Click(object sender, EventArgs e)
         {
-            // The label text goes into a mailto: URI, and the platform's handler opens the e-mail
-            // editor.
-            System.Diagnostics.Process.Start("mailto:" + LabelEmail.Text, "");
+            // The label text goes into a mailto: URI, and the desktop's handler (xdg-open) opens
+            // the e-mail editor.
+            System.Diagnostics.Process.Start("xdg-open", "mailto:" + LabelEmail.Text);
             this.Close();
         }
     }
