@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using System.Threading;
 using InTheHand.WindowsMobile.Status;
-using InTheHand.WindowsMobile;
 using InTheHand.WindowsMobile.PocketOutlook;
 using BetterSMS;
 using Gfx;
