@@ -143,6 +143,9 @@ namespace BetterSMS
 			// This is a static event. If OnClosed did not unsubscribe, the collection would keep
 			// this closed form alive and keep calling it.
 			MyContactCollection.NewSMSRecieved += new MOCInsertedHandler(MyContactCollection_NewSMSRecieved);
+			// The phone shows the form full screen; here it gets the phone's client area once the
+			// controls exist, so OnResize lays them out.
+			this.ClientSize = new Size(240, 266);
 			this.ResumeLayout(false);
 		}
 

@@ -684,8 +684,9 @@ namespace BetterSMS
 
         protected override void OnResize(EventArgs e)
         {
-            // Rebuilds only when the client size really changed.
-            if(Items == null || previousClientSize==ClientSize)
+            // Rebuilds only when the client size really changed. Mono already sizes the window
+            // (1x1) when the constructor creates it, before the scrollbar exists.
+            if(vscroll == null || Items == null || previousClientSize==ClientSize)
             {
                 base.OnResize(e);
                 return;
