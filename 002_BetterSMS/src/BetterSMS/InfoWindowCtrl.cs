@@ -54,6 +54,15 @@ namespace BetterSMS
 		}
 
 
+        /// <summary>
+        /// Desktop Windows Forms takes the arrow keys for moving between controls unless the
+        /// control asks for them.
+        /// </summary>
+        protected override bool IsInputKey(Keys keyData)
+        {
+            return (keyData >= Keys.Left && keyData <= Keys.Down) || base.IsInputKey(keyData);
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             if (closeEventHandler != null)

@@ -105,6 +105,15 @@ namespace BetterSMS
 		}
 
 		/// <summary>
+		/// Desktop Windows Forms takes the arrow keys for moving between controls unless the
+		/// control asks for them.
+		/// </summary>
+		protected override bool IsInputKey(Keys keyData)
+		{
+			return (keyData >= Keys.Left && keyData <= Keys.Down) || base.IsInputKey(keyData);
+		}
+
+		/// <summary>
 		/// Any key moves to the next page. Escape, Back, the last page or a single page hides the
 		/// pop-up, and the parent must be a ConversationForm.
 		/// </summary>
