@@ -33,6 +33,9 @@ namespace BetterSMS.ConversationScreen
             this.myContact = myContact;
             found = new MyContact(myContact.Name, "", null);
             found.MocListFiltered = new MessOrCallList();
+            // The list makes its window in its constructor, to measure text. Mono puts a hidden
+            // control's window into its form only if the form's window already exists.
+            CreateHandle();
             InitializeComponent();
             ActiveControl = textBoxPattern;
         }
