@@ -169,7 +169,7 @@ namespace BetterSMS.ConversationScreen
 				String dir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 				// Dots replace the colons of the time because file and folder names can't contain
 				// ':'.
-				dir = dir + "\\SAH Export " + DateTime.Now.ToString("yy-MM-dd hh.mm");
+				dir = dir + "\\SAH Export " + DateTime.Now.ToString("yy-MM-dd HH.mm");
 				try
 				{
 					Directory.CreateDirectory(dir);
@@ -200,7 +200,7 @@ namespace BetterSMS.ConversationScreen
 			{
 				path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 				String baseDir = path;
-				path = baseDir + "\\" + myContact.Name + " " + DateTime.Now.ToString("yy-MM-dd hh.mm") + (checkBoxHTML.Checked ? ".htm" : ".txt");
+				path = baseDir + "\\" + myContact.Name + " " + DateTime.Now.ToString("yy-MM-dd HH.mm") + (checkBoxHTML.Checked ? ".htm" : ".txt");
 				result = Archives.ExportToFile(myContact, checkBoxHTML.Checked, checkIncludeTalks.Checked, comboBoxSMSFilter.SelectedIndex, path);
 				if (result)
 				{
