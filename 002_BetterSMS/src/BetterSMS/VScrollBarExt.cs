@@ -21,6 +21,7 @@ namespace BetterSMS
         public VScrollBarExt(bool sys)
         {
             this.sys = sys;
+            Visible = sys;
         }
 
         public int SmallChange { get { return smallChange; } set { smallChange = value; } }
