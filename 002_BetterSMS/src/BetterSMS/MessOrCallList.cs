@@ -73,16 +73,16 @@ namespace BetterSMS
                     {
                         // The post-increment moves i to the row that started the new day, so the
                         // next pass skips past it.
-                        this.Insert(i++, new MessageOrCall(MessageOrCall.MocType.DaySeperator, today));
+                        this.Insert(i++, new MessageOrCall(MessageOrCall.MocType.DAYSEPAR, today));
                     }
-                    else if (i < Count - 1 && !(this)[i + 1].IsSystemItem || (i == Count - 1 && (this)[i].MOCType == MessageOrCall.MocType.DaySeperator))
+                    else if (i < Count - 1 && !(this)[i + 1].IsSystemItem || (i == Count - 1 && (this)[i].MOCType == MessageOrCall.MOCEnum.INTERDAY))
                     {
                         // Decrementing i makes the loop look at the row that moved into this
                         // index.
                         this.Remove((this)[i--]);
                     }
                 }
-                else if ((this)[i].MOCType == MessageOrCall.MocType.DaySeperator)
+                else if ((this)[i].MOCType == MessageOrCall.MOCEnum.INTERDAY)
                 {
                     this.Remove((this)[i--]);
                 }

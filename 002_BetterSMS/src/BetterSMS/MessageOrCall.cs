@@ -29,6 +29,14 @@ namespace BetterSMS
             DAYSEPAR = 6
         }
         /// <summary>
+        /// The MocType values under the names other code compares MOCType with.
+        /// </summary>
+        public static class MOCEnum
+        {
+            public const byte SMS = 1, CALL = 2, REPLY_BAR = 5, INTERDAY = 6;
+        }
+        public const byte SMSReplyBar = MOCEnum.REPLY_BAR;
+        /// <summary>
         /// Bits of the message's MessageFlags property, tested by Read, IsOutgoing and
         /// AppMessFolderType.
         /// </summary>
