@@ -412,7 +412,7 @@ namespace BetterSMS
         }
         public static void SortMyContacts(List<MyContact> list)
         {
-            switch (GlobalOptions.contactsSortOrder)
+            switch ((SortContactsType)(int)GlobalOptions.contactsSortOrder)
             {
                 case SortContactsType.BY_MOST_COUNT:
                     SortByMostCount(list);
@@ -557,7 +557,7 @@ namespace BetterSMS
             Mapi.EEventMask mask = (Mapi.EEventMask)Win32.Runtime.InteropServices.MarshalEx.ReadUInt32(ptrNotication, 0);
             // The notification body starts 8 bytes after the event mask read at offset 0; each
             // handler builds its object notification from that address.
-            uint offset = (uint)((int)ptrNotication + 8);
+            IntPtr offset = ptrNotication + 8;
             switch (mask)
             {
                 case Mapi.EEventMask.fnevObjectCopied:

@@ -195,7 +195,7 @@ namespace BetterSMS
         {
             // Letter filtering is skipped under incoming-time order. '*' and ' ' mean show
             // everything.
-            if (GlobalOptions.contactsSortOrder == GlobalOptions.ContactsSortOrder.ByIncomingTime 
+            if (GlobalOptions.contactsSortOrder == (int)GlobalOptions.ContactsSortOrder.ByIncomingTime 
             || filterOnSymbol == '*' || filterOnSymbol == ' ')
             {
                 UpdateJustCopy();

@@ -51,19 +51,19 @@ namespace BetterSMS
         {
             try
             {
-                if (sms.Properties[MapiHelper.PR_MESSAGE_FLAGS] != null)
+                if (sms.Properties[MessageProperty.MessageFlags] != null)
                 {
-                    int f = (int)sms.Properties[MapiHelper.PR_MESSAGE_FLAGS];
+                    int f = (int)sms.Properties[MessageProperty.MessageFlags];
                     // Bit 1 is the read flag. It is set only when clear, and the other flag bits
                     // are kept.
                     if ((f & 1) == 0)
                     {
-                        sms.Properties[MapiHelper.PR_MESSAGE_FLAGS] = f | 1;
+                        sms.Properties[MessageProperty.MessageFlags] = f | 1;
                     }
                 }
                 else
                 {
-                    sms.Properties[MapiHelper.PR_MESSAGE_FLAGS] = MapiHelper.EMessageFlags.MSGFLAG_READ;            
+                    sms.Properties[MessageProperty.MessageFlags] = MapiHelper.Mapi.EMessageFlags.MSGFLAG_READ;            
                 }
             }
             catch { }

@@ -145,14 +145,14 @@ namespace MapiHelper
 			}
 
 			/// <summary>
-			/// Reads a (count, pointer) pair: an int byte count, then a pointer one int further on.
-			/// Offsets in int units assume a pointer is as wide as an int.
+			/// Reads a (count, pointer) pair: an int byte count, then a pointer one pointer size
+			/// further on.
 			/// </summary>
 			public EntryID(IntPtr ptr)
 			{
 				int size = Marshal.ReadInt32(ptr);
 				id = new byte[size];
-				IntPtr ptrEntryId = Marshal.ReadIntPtr(ptr + Marshal.SizeOf(typeof(int)));
+				IntPtr ptrEntryId = Marshal.ReadIntPtr(ptr + IntPtr.Size);
 				for (int i = 0; i < size; i++)
 					id[i] = Marshal.ReadByte(ptrEntryId, i);
 			}
@@ -293,9 +293,9 @@ namespace MapiHelper
 			public ObjectType objType;
 			#endregion
 			#region constructors
-			public OBJECT_NOTIFICATION_I(uint ptrNoticationBody)
+			public OBJECT_NOTIFICATION_I(IntPtr ptrNoticationBody)
 			{
-				int intSize = Marshal.SizeOf(typeof(int));
+				int intSize = IntPtr.Size;
 				//entryId
 				itemID = new ItemId((new EntryID((IntPtr)ptrNoticationBody)).AsByteArray);
 				objType = (ObjectType)Win32.Runtime.InteropServices.MarshalEx.ReadUInt32((IntPtr)ptrNoticationBody, intSize * 2);
