@@ -21,7 +21,7 @@ namespace BetterSMS
         private int contactPropsHash;
 
         public ItemId contactItemId;
-        public AppMessFoldersLDate folders = new AppMessFoldersLDate();
+        public AppMessFolders folders = new AppMessFolders();
         /// <summary>
         /// Time of the newest message, for the newest-first order.
         /// </summary>
@@ -114,15 +114,11 @@ namespace BetterSMS
                 MocListFiltered.UpdateDaySeperators();
         }
 
-        /// <summary>
-        /// Counts the messages again, with the date of the last one of each type.
-        /// </summary>
         public void RecountAppMessFolders()
         {
-            folders = new AppMessFoldersLDate();
+            folders.SetZero();
             foreach (MessageOrCall moc in MocList)
-                if (moc.IsSMS)
-                    folders.Increament(moc.AppMessFolderType, moc.DateAndTime);
+                folders.Increament(moc.AppMessFolderType);
         }
 
         /// <summary>

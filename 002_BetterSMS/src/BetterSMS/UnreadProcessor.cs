@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using InTheHand.WindowsMobile.PocketOutlook;
+using InTheHand.WindowsMobile.PocketOutlook.MessageInterception;
 using Microsoft.WindowsCE.Forms;
 using System.Windows.Forms;
 
