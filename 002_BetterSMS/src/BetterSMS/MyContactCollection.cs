@@ -335,8 +335,9 @@ namespace BetterSMS
                 {
                     case CallerIDType.Available:
                         // With caller ID available the call's Name is used as the key and compared
-                        // against contact names.
-                        endNumber = call.Name;
+                        // against contact names; a call the log holds no name for is keyed by its
+                        // number, as an unknown number's entry is named.
+                        endNumber = call.Name ?? PhoneNumber.TrimLeadingPlus(PhoneNumber.Normalize(call.Number));
                         break;
                     case CallerIDType.Unavailable:
                         if (call.Number == null)
@@ -388,7 +389,7 @@ namespace BetterSMS
                     switch (call.CallerIDType)
                     {
                         case CallerIDType.Available:
-                            number = call.Name;
+                            number = call.Name ?? PhoneNumber.TrimLeadingPlus(PhoneNumber.Normalize(call.Number));
                             break;
                         case CallerIDType.Unavailable:
                             if (call.Number == null)
@@ -398,9 +399,7 @@ namespace BetterSMS
                         default:
                             continue;
                     }
-                    // Unlike AddCallDetails, the contact name is compared without trimming a
-                    // leading plus, so a name stored with a plus never matches here.
-                    if (number == myContact.Name)
+                    if (number == PhoneNumber.TrimLeadingPlus(myContact.Name))
                         myContact.Insert(new MessageOrCall(call), false);
                 }
         }
