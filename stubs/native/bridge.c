@@ -8,8 +8,10 @@
  * static fields into the table, one IntPtr per member, in the order of the C struct. The
  * assembly is opened in Mono's root domain through Mono's embedding API, found in the running
  * process with dlsym. Function pointers that came from managed code (window procedures, the
- * message store's advise callback) are called from C by the stand_in_call_* helpers below,
- * which the managed halves reach through [DllImport]. */
+ * message store's advise callbacks) are called from C, never turned back into delegates: a
+ * managed half that has one to call hands it to an exported C function through
+ * [DllImport("libdevice.so")] (CallWindowProc in win.c); the managed halves tell the C files of
+ * events the same way (stand_in_store_changed in mh1.c, stand_in_show_notification in sys.c). */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <limits.h>
@@ -56,19 +58,4 @@ void stand_in_register(const char *assembly_file, const char *name_space, const 
         runtime_invoke(method, NULL, args, &exc);
     if (!method || exc)
         fprintf(stderr, "stand-in: %s.%s.Register in %s failed\n", name_space, class_name, path);
-}
-
-typedef int (*wndproc_fn)(void *hwnd, unsigned msg, unsigned wparam, int lparam);
-typedef void (*notify_fn)(void *notification);
-
-/* Calls a window procedure (Win32Window.WndProc) that came from managed code. */
-int stand_in_call_wndproc(wndproc_fn proc, void *hwnd, unsigned msg, unsigned wparam, int lparam)
-{
-    return proc(hwnd, msg, wparam, lparam);
-}
-
-/* Calls a message store advise callback (the program's NotifyProc) with a notification. */
-void stand_in_call_notify(notify_fn proc, void *notification)
-{
-    proc(notification);
 }

@@ -42,7 +42,7 @@ namespace BetterSMS
 
             _oldWndProc =
                 Win32Window.SetWindowLong(_hwnd, (int)SetWindowLongParam.GWL_WNDPROC,
-                                          (int)Marshal.GetFunctionPointerForDelegate(_newWndProc));
+                                          Marshal.GetFunctionPointerForDelegate(_newWndProc));
 
             // SetWindowLong returns the previous procedure; zero means the swap failed.
             if (_oldWndProc == IntPtr.Zero)
@@ -65,7 +65,7 @@ namespace BetterSMS
         private void Detach()
         {
             IntPtr previousWndProc =
-                Win32Window.SetWindowLong(_hwnd, (int)SetWindowLongParam.GWL_WNDPROC, (int)_oldWndProc);
+                Win32Window.SetWindowLong(_hwnd, (int)SetWindowLongParam.GWL_WNDPROC, _oldWndProc);
 
             if (previousWndProc == IntPtr.Zero)
                 throw new Win32Exception();

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using Win32;
+using Message = Win32.Message;
 
 namespace BetterSMS
 {
@@ -342,7 +343,7 @@ namespace BetterSMS
 
             // -4 is GWL_WNDPROC. The previous procedure is kept so every message can be forwarded
             // to it and restored on Unhook.
-            oldWndProc = Win32Window.SetWindowLong(hwndEdit, -4, (int)Marshal.GetFunctionPointerForDelegate(newWndProc));
+            oldWndProc = Win32Window.SetWindowLong(hwndEdit, -4, Marshal.GetFunctionPointerForDelegate(newWndProc));
         }
 
         public void Unhook()
@@ -351,7 +352,7 @@ namespace BetterSMS
             if (hwndEdit == IntPtr.Zero)
                 throw new InvalidOperationException(
                     "Handle for control has not been created");
-            Win32Window.SetWindowLong(hwndEdit, -4, (int)oldWndProc);
+            Win32Window.SetWindowLong(hwndEdit, -4, oldWndProc);
         }
 
         /// <summary>
