@@ -335,6 +335,7 @@ namespace Device.Native
 
         /// <summary>
         /// The lowest bit set asks for the window's owned windows too; a form brings them along.
+        /// Without a window manager to activate it, the form takes the focus itself.
         /// </summary>
         static bool SetForegroundWindow(IntPtr hWnd)
         {
@@ -342,13 +343,18 @@ namespace Device.Native
             if (form == null)
                 return false;
             form.Activate();
+            if (!form.ContainsFocus)
+                form.Focus();
             return true;
         }
 
+        /// <summary>
+        /// The form that has the focus.
+        /// </summary>
         static IntPtr GetForegroundWindow()
         {
-            Form form = Form.ActiveForm;
-            return form == null ? IntPtr.Zero : form.Handle;
+            Control focused = Control.FromHandle(GetFocus());
+            return focused == null ? IntPtr.Zero : focused.TopLevelControl.Handle;
         }
 
         static uint GetWindowThreadProcessId(IntPtr hWnd, IntPtr processId)
