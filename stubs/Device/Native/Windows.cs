@@ -136,6 +136,8 @@ namespace Device.Native
             edit.Bounds = new Rectangle(x, y, width, height);
             edit.Text = windowName;
             edit.Parent = Control.FromHandle(parent);
+            // A new window is on top of its siblings.
+            edit.BringToFront();
             return edit.Handle;
         }
 
