@@ -10,10 +10,8 @@ using InTheHand.WindowsMobile.Telephony;
 using InTheHand.WindowsMobile.Forms;
 
 using BetterSMS.Links;
-using Smart.Utils;
 using BetterSMS.Options;
-using BetterSMS.Sensors;
-using BetterSMS.Options.SmartPhoneDlgCtrls;
+using Sensors;
 
 namespace BetterSMS.MainScreen
 {
