@@ -741,9 +741,9 @@ namespace BetterSMS.MainScreen
 
         private void menuItemHelp_Click(object sender, EventArgs e)
         {
-            // ppc will ask Shell to run app that is asociated with htm
-            System.Diagnostics.Process.Start("file://" + Utils.GetAppPath() + @"\SAH_manual(" +
-                    GlobalOptions.language + ").htm", "");
+            // xdg-open runs the app associated with htm; Mono does not open documents itself
+            System.Diagnostics.Process.Start("xdg-open", "\"file://" + Utils.GetAppPath() + @"/SAH_manual(" +
+                    GlobalOptions.language + ").htm\"");
         }
 
         /// <summary>
