@@ -143,6 +143,7 @@ namespace BetterSMS.MainScreen
 		public void AddListBox()
 		{
 			listBox = new MainContactListBox(myContactsFiltr);
+			listBox.Bounds = ClientRectangle; // the phone resized the form when shown, Mono does not
 			
 			Controls.Add(listBox);
 

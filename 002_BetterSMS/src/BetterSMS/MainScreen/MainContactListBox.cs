@@ -10,8 +10,8 @@ namespace BetterSMS.MainScreen
 {
     /// <summary>
     /// Owner-drawn list of the contacts on the main screen: name, message counts, new messages
-    /// and, if the option is on, the contact's history in words. Keys filter the list, and the
-    /// alpha bar on the right jumps to a letter.
+    /// and, if the option is on, the contact's history in words, which makes each item as high
+    /// as its text needs. Keys filter the list, and the alpha bar on the right jumps to a letter.
     /// </summary>
     public class MainContactListBox : Control
     {
@@ -39,7 +39,7 @@ namespace BetterSMS.MainScreen
         private int mouseDownIndex = -1;
         private bool alphaBarPressed = false;
 
-        private int nameHeight, smallHeight, itemHeight, barWidth, alphaBarWidth;
+        private int nameHeight, smallHeight, barWidth, alphaBarWidth;
         private Bitmap offScreenBmp;
 
         public event EventHandler ItemActivated;
@@ -58,7 +58,6 @@ namespace BetterSMS.MainScreen
                 barWidth = (int)gfx.MeasureString("999", fontSmall).Width + DRAW_OFFSET;
                 alphaBarWidth = (int)gfx.MeasureString("W", fontAlpha).Width + DRAW_OFFSET;
             }
-            SetItemHeight();
 
             // The filter subscribed first, so it is already rebuilt when the view is reset here.
             MyContactCollection.SortUpdated += new EventHandler(OnSortUpdated);
@@ -113,7 +112,6 @@ namespace BetterSMS.MainScreen
         /// </summary>
         public void ResetView()
         {
-            SetItemHeight();
             int idx = items.IndexOf(selectedContact);
             SelectItem(idx >= 0 ? idx : selectedIndex);
         }
@@ -121,13 +119,6 @@ namespace BetterSMS.MainScreen
         private void OnSortUpdated(object sender, EventArgs e)
         {
             ResetView();
-        }
-
-        private void SetItemHeight()
-        {
-            itemHeight = nameHeight + 2 * DRAW_OFFSET;
-            if (GlobalOptions.showContactHistory)
-                itemHeight += 2 * smallHeight;
         }
 
         /// <summary>
@@ -138,9 +129,42 @@ namespace BetterSMS.MainScreen
             get { return ClientSize.Height - (items.IsMatchingSet ? smallHeight + 2 * DRAW_OFFSET : 0); }
         }
 
-        private int VisibleItems
+        /// <summary>
+        /// The name line, and the history wrapped below it when the option is on.
+        /// </summary>
+        private int ItemHeight(Graphics gfx, int i)
         {
-            get { return Math.Max(1, ListHeight / itemHeight); }
+            int h = nameHeight + 2 * DRAW_OFFSET;
+            if (GlobalOptions.showContactHistory)
+                h += (int)Math.Ceiling(gfx.MeasureString(HistorySentence(items[i]), fontSmall,
+                    ClientSize.Width - alphaBarWidth - 2 * DRAW_OFFSET).Height);
+            return h;
+        }
+
+        /// <summary>
+        /// Height of the items from first to last, counted only until it exceeds the list.
+        /// </summary>
+        private int HeightOf(Graphics gfx, int first, int last)
+        {
+            int h = 0;
+            for (int i = first; i <= last && h <= ListHeight; i++)
+                h += ItemHeight(gfx, i);
+            return h;
+        }
+
+        /// <summary>
+        /// Index of the item at y, or -1.
+        /// </summary>
+        private int IndexAt(int y)
+        {
+            using (Graphics gfx = CreateGraphics())
+                for (int i = topIndex; i < items.Count && y < ListHeight; i++)
+                {
+                    y -= ItemHeight(gfx, i);
+                    if (y < 0)
+                        return i;
+                }
+            return -1;
         }
 
         /// <summary>
@@ -156,12 +180,18 @@ namespace BetterSMS.MainScreen
             selectedIndex = idx;
             selectedContact = idx >= 0 ? items[idx] : null;
 
-            if (topIndex > items.Count - VisibleItems)
-                topIndex = Math.Max(0, items.Count - VisibleItems);
+            if (topIndex >= items.Count)
+                topIndex = Math.Max(0, items.Count - 1);
             if (idx >= 0 && idx < topIndex)
                 topIndex = idx;
-            if (idx >= topIndex + VisibleItems)
-                topIndex = idx - VisibleItems + 1;
+            using (Graphics gfx = CreateGraphics())
+            {
+                while (topIndex < idx && HeightOf(gfx, topIndex, idx) > ListHeight)
+                    topIndex++;
+                // No empty space is left below the last item while items above it are hidden.
+                while (topIndex > 0 && HeightOf(gfx, topIndex - 1, items.Count - 1) <= ListHeight)
+                    topIndex--;
+            }
 
             Invalidate();
         }
@@ -227,11 +257,8 @@ namespace BetterSMS.MainScreen
                 alphaBarPressed = true;
                 AlphaBarJump(e.Y);
             }
-            else if (e.Y < ListHeight && topIndex + e.Y / itemHeight < items.Count)
-            {
-                mouseDownIndex = topIndex + e.Y / itemHeight;
+            else if ((mouseDownIndex = IndexAt(e.Y)) >= 0)
                 SelectItem(mouseDownIndex);
-            }
             base.OnMouseDown(e);
         }
 
@@ -245,7 +272,7 @@ namespace BetterSMS.MainScreen
         protected override void OnMouseUp(MouseEventArgs e)
         {
             if (mouseDownIndex >= 0 && mouseDownIndex == selectedIndex && e.X < ClientSize.Width - alphaBarWidth
-                && e.Y < ListHeight && topIndex + e.Y / itemHeight == mouseDownIndex && ItemActivated != null)
+                && IndexAt(e.Y) == mouseDownIndex && ItemActivated != null)
                 ItemActivated(this, EventArgs.Empty);
             mouseDownIndex = -1;
             alphaBarPressed = false;
@@ -274,13 +301,15 @@ namespace BetterSMS.MainScreen
             offScreenBmp = null;
             if (ClientSize.Width > 0 && ClientSize.Height > 0)
                 offScreenBmp = new Bitmap(ClientSize.Width, ClientSize.Height);
-            SelectItem(selectedIndex);
+            // CreateGraphics in the constructor resizes the control before the fonts are measured.
+            if (nameHeight > 0)
+                SelectItem(selectedIndex);
             base.OnResize(e);
         }
 
         protected override void OnPaintBackground(PaintEventArgs e)
         {
-            // everything is drawn in OnPaint
+            // Everything is drawn in OnPaint.
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -303,8 +332,12 @@ namespace BetterSMS.MainScreen
                     gfx.DrawString(txt, fontName, new SolidBrush(SahColorScheme.contactNameText), rt, Program.drawFormatCenter);
                 }
 
-                for (int i = topIndex; i < items.Count && (i - topIndex) * itemHeight < ListHeight; i++)
-                    DrawItem(gfx, items[i], i == selectedIndex, new Rectangle(0, (i - topIndex) * itemHeight, width, itemHeight));
+                for (int i = topIndex, y = 0; i < items.Count && y < ListHeight; i++)
+                {
+                    int h = ItemHeight(gfx, i);
+                    DrawItem(gfx, items[i], i == selectedIndex, new Rectangle(0, y, width, h));
+                    y += h;
+                }
 
                 if (items.IsMatchingSet)
                 {
@@ -322,7 +355,7 @@ namespace BetterSMS.MainScreen
         /// <summary>
         /// A new-message count badge and the name on the first line, with the received and sent
         /// counts as bars on the right, relative to the largest counts of all contacts. The
-        /// history fills two lines below when showContactHistory is on.
+        /// history is below when showContactHistory is on.
         /// </summary>
         private void DrawItem(Graphics gfx, MyContact mc, bool selected, Rectangle r)
         {
@@ -365,7 +398,7 @@ namespace BetterSMS.MainScreen
 
             if (GlobalOptions.showContactHistory)
                 gfx.DrawString(HistorySentence(mc), fontSmall, textBrush,
-                    new RectangleF(r.X + DRAW_OFFSET, y + nameHeight, r.Width - 2 * DRAW_OFFSET, 2 * smallHeight));
+                    new RectangleF(r.X + DRAW_OFFSET, y + nameHeight, r.Width - 2 * DRAW_OFFSET, r.Bottom - y - nameHeight));
         }
 
         private static void DrawCountBar(Graphics gfx, Rectangle r, int count, int max, Color bkg, Color grayed, Color text)
@@ -435,9 +468,10 @@ namespace BetterSMS.MainScreen
             else
                 s = lang.noMessage;
 
+            int failed = calls.tryOutgoing + calls.shortOutgoing;
             if (calls.talkIncoming + calls.talkOutgoing > 0)
                 s += ", " + lang.lastTalk + " " + TimeAgo(calls.lastTalkDT);
-            else
+            else if (calls.missed + failed == 0)
                 s += ", " + lang.noRegisteredTalk;
 
             if (calls.missed == 1)
@@ -445,7 +479,6 @@ namespace BetterSMS.MainScreen
             else if (calls.missed > 1)
                 s += ", " + string.Format(lang.youMissedCalls, calls.missed);
 
-            int failed = calls.tryOutgoing + calls.shortOutgoing;
             if (failed > 0)
                 s += ", " + lang.youCouldntConn + " " +
                     (failed == 1 ? lang.once : failed == 2 ? lang.twice : failed + " " + lang.times);
