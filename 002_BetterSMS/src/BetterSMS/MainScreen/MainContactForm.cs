@@ -98,9 +98,9 @@ namespace BetterSMS.MainScreen
         }
 
         /// <summary>
-        /// Opens the conversation for the contact carried in the event. If another contact's
-        /// conversation is open it is closed and replaced. If the same one is open it is only
-        /// brought to the front.
+        /// Opens the conversation for a reply to the contact carried in the event. If another
+        /// contact's conversation is open it is closed and replaced. If the same one is open it is
+        /// only brought to the front.
         /// </summary>
         private void ReplyRqstProc(object sender, EventArgs ea)
         {
@@ -110,7 +110,7 @@ namespace BetterSMS.MainScreen
             if (conversationDlg == null)
             {
                 Win32.Win32Window.SetForegroundWindow(this.Handle);
-                DoConversationNM(myContact, false);
+                DoConversationNM(myContact, true);
                 return;
             }
 
@@ -120,7 +120,7 @@ namespace BetterSMS.MainScreen
                 // Closing runs conversationDlg_Closed, which clears conversationDlg, so the next
                 // call is not ignored.
                 conversationDlg.Close();
-                DoConversationNM(myContact, false); // it will be shown when this function exits
+                DoConversationNM(myContact, true); // it will be shown when this function exits
             }
             else
                 Win32.Win32Window.SetForegroundWindow(conversationDlg.Handle);
