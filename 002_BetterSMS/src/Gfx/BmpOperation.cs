@@ -140,8 +140,8 @@ namespace Gfx
 		/// </summary>
 		public static void GetImage(string name, Assembly asm, out IImage image, out ImageInfo iinfo)
 		{
-			MemoryStream mstream = (MemoryStream)asm.GetManifestResourceStream(
-					asm.GetName().Name + name);
+			MemoryStream mstream = new MemoryStream();
+			asm.GetManifestResourceStream(asm.GetName().Name + name).CopyTo(mstream);
 
 			// GetBuffer can be longer than the data, so the real size is passed from Length.
 			byte [] buff = mstream.GetBuffer();

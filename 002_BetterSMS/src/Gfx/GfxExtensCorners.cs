@@ -1,21 +1,10 @@
 using System.Drawing;
 using InTheHand.WindowsMobile.Forms;
-using InTheHand.WindowsMobile.PocketOutlook.DataAccess;
 using InTheHand.WindowsMobile.PocketOutlook;
-using InTheHand.WindowsMobile.Pim;
 using InTheHand.WindowsMobile.Telephony;
-using InTheHand.WindowsMobile.Telephony.Sms;
-using OpenNETCF;
-using OpenNETCF.Win32;
-
-using SaHLib;
-using SaHLib.Graphics;
-using SaHLib.Colors;
 
 using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
-using System.Data.SqlServerCe;
-using Velmetia.LS.PDA;
 using Microsoft.Win32;
 using Gfx;
 

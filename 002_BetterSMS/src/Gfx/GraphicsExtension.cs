@@ -213,9 +213,10 @@ namespace Gfx
                                                                             Point pos)
         {
 
-            // The cast assumes the resource stream is a MemoryStream; GetBuffer can be longer than
-            // the data, so the real length goes separately in size.
-            MemoryStream mms = (MemoryStream)asm.GetManifestResourceStream(asm.GetName().Name + pictName);
+            // The resource is copied into a MemoryStream; GetBuffer can be longer than the data, so
+            // the real length goes separately in size.
+            MemoryStream mms = new MemoryStream();
+            asm.GetManifestResourceStream(asm.GetName().Name + pictName).CopyTo(mms);
             byte[] buf = mms.GetBuffer();
             uint size = (uint)mms.Length;
 
@@ -468,7 +469,7 @@ namespace Gfx
                         }
 
                         bmp.UnlockBits(srcBmpData);
-                        Marshal.FinalReleaseComObject(srcBmp);
+                        if (Marshal.IsComObject(srcBmp)) Marshal.FinalReleaseComObject(srcBmp);
                     }
                 }
             }
@@ -572,6 +573,22 @@ namespace Gfx
                 }
                 gfx.DrawImage(bmp, new Rectangle(rect.X, y, rect.Width, height), new Rectangle(0, 0, rect.Width, height), GraphicsUnit.Pixel);
             }
+        }
+
+
+        /// <summary>
+        /// The eight slices in GetSrcCrnRectangles3 order.
+        /// </summary>
+        public enum RoundEnum
+        {
+            leftTop,
+            middleHorisontal,
+            rightTop,
+            middleVertical,
+            middleRightVertical,
+            leftBottom,
+            middleBottomHorisontal,
+            rightBottom
         }
 
 
