@@ -785,7 +785,7 @@ namespace BetterSMS
                     bmp.UnlockBits(ref localData);
                     // Each decoded source image is released right after its pixels are used,
                     // because img is reused for the next layer.
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(img);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(img)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(img);
                     //overlay gradient
                     BmpOperation.GetImage(path + ".DialogOverlay" + sfx + ".png", Program.imageHiLowAssembly, out img, out info);
                     ImagingFactory.factory.CreateBitmapFromImage(img, info.Width, info.Height,
@@ -796,7 +796,7 @@ namespace BetterSMS
                     // this order changes how the finished bubble looks.
                     BmpOperationAction.BlendOverlay((byte*)localDataRes.Scan0.ToPointer(), (byte*)localData.Scan0.ToPointer(), allRect.Width * allRect.Height);
                     bmp.UnlockBits(ref localData);
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(img);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(img)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(img);
                     //overlay image
                     BmpOperation.GetImage(path + ".DialogNormal" + sfx + ".png", Program.imageHiLowAssembly, out img, out info);
                     ImagingFactory.factory.CreateBitmapFromImage(img, info.Width, info.Height,
@@ -805,7 +805,7 @@ namespace BetterSMS
                     bmp.LockBits(ref rAll, 1, PixelFormatID.PixelFormat32bppARGB, out localData);
                     BmpOperationAction.BlendNormal((byte*)localDataRes.Scan0.ToPointer(), (byte*)localData.Scan0.ToPointer(), allRect.Width * allRect.Height);
                     bmp.UnlockBits(ref localData);
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(img);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(img)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(img);
 
                     BmpOperation.ConvertToIBitmapImage(localDataRes, out bmp);
                     IBasicBitmapOps localBmp = (IBasicBitmapOps)bmp;
@@ -833,7 +833,7 @@ namespace BetterSMS
                             localGfx.TranspBitmapDraw((IImage)bmp, rectUse);
                         }
                     }
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(bmp);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(bmp)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(bmp);
                     allBmp.UnlockBits(localDataRes);
                     allBmp.Dispose();
                 }
@@ -878,7 +878,7 @@ namespace BetterSMS
                     localGfx.TranspBitmapDraw((IImage)bmp, rectUse);
                 }
             }
-            System.Runtime.InteropServices.Marshal.FinalReleaseComObject(bmp);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(bmp)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(bmp);
 
         }
 		/// <summary>

@@ -213,7 +213,7 @@ namespace BetterSMS
         public static string GetAppPath()
         {
             Assembly assem = Assembly.GetExecutingAssembly();
-            String codeBase = assem.GetName().CodeBase;
+            String codeBase = assem.Location;
             return Path.GetDirectoryName(codeBase);
         }
 

@@ -76,7 +76,7 @@ namespace BetterSMS.ConversationScreen
                 // field. That local reference is released once drawn.
                 Gfx.BmpOperation.Opacity(ref iimage, imageInfo, alpha);
                 gfx.TranspBitmapDraw(iimage, rect);
-                Marshal.FinalReleaseComObject(iimage);
+                if (Marshal.IsComObject(iimage)) Marshal.FinalReleaseComObject(iimage);
             }
         }
         #endregion
