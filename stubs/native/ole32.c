@@ -3,10 +3,9 @@
    Imaging.Factory (Imaging.dll). */
 #include <stdint.h>
 #include <string.h>
+#include "bridge.h"
 
 typedef struct { uint32_t d1; uint16_t d2, d3; uint8_t d4[8]; } GUID;
-
-void stand_in_register(const char *assembly_file, const char *name_space, const char *class_name, void *table);
 
 static const GUID clsid_imaging_factory =
     { 0x327ABDA8, 0x072B, 0x11D3, { 0x9D, 0x7B, 0x00, 0x00, 0xF8, 0x1E, 0xF3, 0x2E } };
@@ -23,9 +22,7 @@ int32_t CoCreateInstance(const GUID *clsid, void *outer, uint32_t context, const
     *object = 0;
     if (memcmp(clsid, &clsid_imaging_factory, sizeof(GUID)))
         return (int32_t)0x80040154; /* REGDB_E_CLASSNOTREG */
-    if (!imaging.create)
-        stand_in_register("Imaging.dll", "Imaging", "Factory", &imaging);
-    unknown = imaging.create();
+    unknown = STAND_IN_TABLE(imaging, "Imaging.dll", "Imaging", "Factory")->create();
     /* Hand out the interface asked for: QueryInterface, then drop the first reference. */
     vtable = *(void ***)unknown;
     hr = ((int32_t (*)(void *, const GUID *, void **))vtable[0])(unknown, iid, object);
