@@ -100,7 +100,7 @@ namespace Sensors {
         /// Returns the current system orientation, so RotateIfNecessary never changes the
         /// orientation for this sensor.
         /// </summary>
-        public ScreenOrientation WMOrientation
+        public Microsoft.WindowsCE.Forms.ScreenOrientation WMOrientation
         {
             get { return SystemSettings.ScreenOrientation; }
         }
