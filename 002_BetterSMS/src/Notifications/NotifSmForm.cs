@@ -8,6 +8,7 @@ using System.Threading;
 using InTheHand.WindowsMobile.Status;
 using InTheHand.WindowsMobile.PocketOutlook;
 using BetterSMS;
+using MainScreen = BetterSMS.MainScreen;
 using Gfx;
 
 #endregion
