@@ -184,6 +184,8 @@ namespace BetterSMS.MainScreen
                 topIndex = Math.Max(0, items.Count - 1);
             if (idx >= 0 && idx < topIndex)
                 topIndex = idx;
+            // No more than ListHeight / nameHeight items fit, so the top need not start lower.
+            topIndex = Math.Max(topIndex, idx - ListHeight / nameHeight);
             using (Graphics gfx = CreateGraphics())
             {
                 while (topIndex < idx && HeightOf(gfx, topIndex, idx) > ListHeight)
