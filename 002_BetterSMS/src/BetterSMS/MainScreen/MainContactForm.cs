@@ -743,8 +743,8 @@ namespace BetterSMS.MainScreen
         private void menuItemHelp_Click(object sender, EventArgs e)
         {
             // xdg-open runs the app associated with htm; Mono does not open documents itself
-            System.Diagnostics.Process.Start("xdg-open", "\"file://" + Utils.GetAppPath() + @"/SAH_manual(" +
-                    GlobalOptions.language + ").htm\"");
+            System.Diagnostics.Process.Start("xdg-open", "\"file://" + Utils.GetAppPath() +
+                    @"/SAH_manual(" + GlobalOptions.language + ").htm\"");
         }
 
         /// <summary>
