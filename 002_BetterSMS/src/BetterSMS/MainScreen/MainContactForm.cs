@@ -10,10 +10,8 @@ using InTheHand.WindowsMobile.Telephony;
 using InTheHand.WindowsMobile.Forms;
 
 using BetterSMS.Links;
-using Smart.Utils;
 using BetterSMS.Options;
-using BetterSMS.Sensors;
-using BetterSMS.Options.SmartPhoneDlgCtrls;
+using Sensors;
 
 namespace BetterSMS.MainScreen
 {
@@ -100,9 +98,9 @@ namespace BetterSMS.MainScreen
         }
 
         /// <summary>
-        /// Opens the conversation for the contact carried in the event. If another contact's
-        /// conversation is open it is closed and replaced. If the same one is open it is only
-        /// brought to the front.
+        /// Opens the conversation for a reply to the contact carried in the event. If another
+        /// contact's conversation is open it is closed and replaced. If the same one is open it is
+        /// only brought to the front.
         /// </summary>
         private void ReplyRqstProc(object sender, EventArgs ea)
         {
@@ -112,7 +110,7 @@ namespace BetterSMS.MainScreen
             if (conversationDlg == null)
             {
                 Win32.Win32Window.SetForegroundWindow(this.Handle);
-                DoConversationNM(myContact, false);
+                DoConversationNM(myContact, true);
                 return;
             }
 
@@ -122,7 +120,7 @@ namespace BetterSMS.MainScreen
                 // Closing runs conversationDlg_Closed, which clears conversationDlg, so the next
                 // call is not ignored.
                 conversationDlg.Close();
-                DoConversationNM(myContact, false); // it will be shown when this function exits
+                DoConversationNM(myContact, true); // it will be shown when this function exits
             }
             else
                 Win32.Win32Window.SetForegroundWindow(conversationDlg.Handle);
@@ -145,6 +143,7 @@ namespace BetterSMS.MainScreen
 		public void AddListBox()
 		{
 			listBox = new MainContactListBox(myContactsFiltr);
+			listBox.Bounds = ClientRectangle; // the phone resized the form when shown, Mono does not
 			
 			Controls.Add(listBox);
 
@@ -743,9 +742,9 @@ namespace BetterSMS.MainScreen
 
         private void menuItemHelp_Click(object sender, EventArgs e)
         {
-            // ppc will ask Shell to run app that is asociated with htm
-            System.Diagnostics.Process.Start("file://" + Utils.GetAppPath() + @"\SAH_manual(" +
-                    GlobalOptions.language + ").htm", "");
+            // xdg-open runs the app associated with htm; Mono does not open documents itself
+            System.Diagnostics.Process.Start("xdg-open", "\"file://" + Utils.GetAppPath() +
+                    @"/SAH_manual(" + GlobalOptions.language + ").htm\"");
         }
 
         /// <summary>
