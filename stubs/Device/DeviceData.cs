@@ -81,11 +81,14 @@ namespace Device
             get { Load(); return calls; }
         }
 
+        /// <summary>
+        /// Reads the file BETTERSMS_DEVICE names, once, and again when the variable names another.
+        /// </summary>
         static void Load()
         {
-            if (path != null)
-                return;
             string file = Environment.GetEnvironmentVariable("BETTERSMS_DEVICE");
+            if (path != null && path == file)
+                return;
             if (string.IsNullOrEmpty(file))
                 throw new InvalidOperationException("BETTERSMS_DEVICE names no device data file");
             XmlDocument doc = new XmlDocument();
@@ -131,6 +134,8 @@ namespace Device
                     e.HasAttribute("number") ? e.GetAttribute("number") : null,
                     Time(e.GetAttribute("start")), Time(e.GetAttribute("end"))));
             path = file;
+            if (ui != null)
+                Directory.CreateDirectory(FilePath("incoming"));
         }
 
         static DateTime Time(string s)

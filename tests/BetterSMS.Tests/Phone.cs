@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace BetterSMS.Tests
+{
+    /// <summary>
+    /// The phone the tests run the program on: device data written by the test, and one UI thread
+    /// with a message loop, where the program's code runs as it does on the phone.
+    /// </summary>
+    static class Phone
+    {
+        static Control ui;
+        static string dir;
+
+        static Phone()
+        {
+            ManualResetEvent ready = new ManualResetEvent(false);
+            Thread thread = new Thread(delegate ()
+            {
+                ui = new Control();
+                IntPtr handle = ui.Handle;
+                ready.Set();
+                Application.Run();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.WaitOne();
+        }
+
+        /// <summary>
+        /// Runs f on the UI thread and hands back its result or its exception.
+        /// </summary>
+        public static T Run<T>(Func<T> f)
+        {
+            T result = default(T);
+            ExceptionDispatchInfo error = null;
+            ui.Invoke((MethodInvoker)delegate
+            {
+                try { result = f(); }
+                catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+            });
+            if (error != null)
+                error.Throw();
+            return result;
+        }
+
+        public static void Run(Action a)
+        {
+            Run(delegate () { a(); return 0; });
+        }
+
+        /// <summary>
+        /// Lets the UI thread work (timers, store changes) until condition holds, checked on it.
+        /// </summary>
+        public static bool WaitFor(Func<bool> condition, int milliseconds = 5000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!Run(condition))
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Thread.Sleep(50);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Writes device data (the elements inside &lt;device&gt;, as in stubs/Device/sample-device.xml)
+        /// to a new folder and points the stand-in at it.
+        /// </summary>
+        public static string Data(string elements)
+        {
+            dir = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "device.xml");
+            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<device>\n" + elements + "\n</device>\n");
+            Environment.SetEnvironmentVariable("BETTERSMS_DEVICE", file);
+            return file;
+        }
+
+        /// <summary>
+        /// A new SMS from the phone network, as the stand-in takes it: a file in "incoming".
+        /// </summary>
+        public static void Incoming(string number, string body)
+        {
+            string incoming = Path.Combine(dir, "incoming");
+            Directory.CreateDirectory(incoming);
+            File.WriteAllText(Path.Combine(incoming, DateTime.Now.Ticks + ".txt"), number + "\n" + body);
+        }
+    }
+}
