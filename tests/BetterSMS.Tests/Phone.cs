@@ -23,7 +23,12 @@ namespace BetterSMS.Tests
                 ui = new Control();
                 IntPtr handle = ui.Handle;
                 ready.Set();
-                Application.Run();
+                // Not Application.Run: the program's own Main opens its message loop on this thread.
+                while (true)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                }
             });
             thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
@@ -51,6 +56,42 @@ namespace BetterSMS.Tests
         public static void Run(Action a)
         {
             Run(delegate () { a(); return 0; });
+        }
+
+        /// <summary>
+        /// Starts a on the UI thread and returns at once, so that the test can work on the forms
+        /// it opens; the returned check tells when a has finished and hands on its exception.
+        /// </summary>
+        public static Func<bool> Post(Action a)
+        {
+            bool done = false;
+            ExceptionDispatchInfo error = null;
+            ui.BeginInvoke((MethodInvoker)delegate
+            {
+                try { a(); }
+                catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+                done = true;
+            });
+            return delegate ()
+            {
+                if (error != null)
+                    error.Throw();
+                return done;
+            };
+        }
+
+        /// <summary>
+        /// The open form of type T (a MessageBox's form is a MessageBox+MessageBoxForm), or null.
+        /// </summary>
+        public static Form Open(string typeName)
+        {
+            return Run(delegate ()
+            {
+                foreach (Form f in Application.OpenForms)
+                    if (f.GetType().Name == typeName && f.Visible)
+                        return f;
+                return null;
+            });
         }
 
         /// <summary>
