@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -393,6 +394,18 @@ namespace BetterSMS.Tests
             Assert.Equal((int)SmsFilter.ALL, (int)GlobalOptions.smsViewFilter);
             Assert.Equal(Lang("filterTurnedOff"), Phone.Run(() => Field<InfoBarCtrl>(form, "infoBarCtrl").Text));
             Assert.Equal("Are we still on for Saturday?", Selected());
+        }
+
+        [Fact]
+        public void BubbleOfAMessageToSeveralContactsStaysInsideTheList()
+        {
+            Open(Data + "<sms id='4' folder='Sent Items' received='2026-12-06T10:00:00' lastModified='2026-12-06T10:00:00' read='true' flags='32'>"
+                + "<to address='" + Anna + "' name='Nowak, Anna' /><to address='" + John + "' name='Smith, John' />"
+                + "<to address='+48500100200' name='' /><body>OK</body></sms>", "Nowak, Anna");
+            // The newest message, under its header of the other recipients, is wider than its text.
+            Key(List, Keys.Up);
+            Rectangle bubble = Phone.Run(() => Field<Rectangle>(List.Items[List.SelectedIndex].View, "blockRect"));
+            Assert.InRange(bubble.Right, bubble.Left + 1, Phone.Run(() => List.ClientWidth));
         }
     }
 }

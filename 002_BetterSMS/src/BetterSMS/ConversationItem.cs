@@ -275,7 +275,7 @@ namespace BetterSMS
                                 // minus the fitted text width and both right margins, and the
                                 // bubble extends the text rectangle by its margins.
                                 txtRect = new Rectangle(
-                                    cip.width - mlt.GetFitWidth() - cip.OUT_RIGHTMARGIN_TXT2BLOCK -
+                                    cip.width - w - cip.OUT_RIGHTMARGIN_TXT2BLOCK -
                                     cip.OUT_RIGHTMARGIN_BLOCK2WIN,
                                     cip.SEPARATOR_BLOCK_TOP + cip.SEPARATOR_TXT2TOPBLOCK, w, h);
                                 blockRect = new Rectangle(
@@ -308,7 +308,7 @@ namespace BetterSMS
                             break;
                         case AppMessType.UNSENT:
                             txtRect = new Rectangle(
-                                cip.width - mlt.GetFitWidth() - cip.OUT_RIGHTMARGIN_TXT2BLOCK -
+                                cip.width - w - cip.OUT_RIGHTMARGIN_TXT2BLOCK -
                                 cip.OUT_RIGHTMARGIN_BLOCK2WIN,
                                 cip.SEPARATOR_BLOCK_TOP + envBarTop.Height + cip.SEPARATOR_TXT2TOPBLOCK, w, h);
                             blockRect = new Rectangle(
