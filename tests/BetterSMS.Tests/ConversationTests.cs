@@ -407,5 +407,24 @@ namespace BetterSMS.Tests
             Rectangle bubble = Phone.Run(() => Field<Rectangle>(List.Items[List.SelectedIndex].View, "blockRect"));
             Assert.InRange(bubble.Right, bubble.Left + 1, Phone.Run(() => List.ClientWidth));
         }
+
+        [Fact]
+        public void GoToDayShowsTheDaysWithMessagesAndJumpsToTheChosenOne()
+        {
+            Open(Data + "<call type='Incoming' callerId='Available' name='Nowak, Anna' number='" + Anna
+                + "' start='2026-12-05T10:00:00' end='2026-12-05T10:04:30' />", "Nowak, Anna");
+            MessageCalendarCtrl calendar = Field<MessageCalendarCtrl>(form, "messageCalendarCtrl");
+            // From the call, on a day with one message.
+            Phone.Run(() => List.SelectedIndex = List.Items.FindIndex(m => m.MOCType == MessageOrCall.MOCEnum.CALL));
+            Key(List, Keys.Left);
+            Assert.True(Phone.Run(() => calendar.Visible));
+            Assert.Equal(new[] { 2, 1 }, Phone.Run(() => new[] { 1, 5 }.Select(d => Field<int[]>(calendar, "smsCount")[d])));
+
+            // Saturday the 5th to Tuesday the 1st, the day before in the same week with messages.
+            Key(calendar, Keys.Left);
+            Key(calendar, Keys.Return);
+            Assert.False(Phone.Run(() => calendar.Visible));
+            Assert.Equal("Are we still on for Saturday?", Selected());
+        }
     }
 }

@@ -231,7 +231,7 @@ namespace BetterSMS {
             selectedMonth = messOrCall.DateAndTime.Month;
             upperIdx = mocListIdx; lowerIdx = mocListIdx;
             // Count SMS own DayOfMonth
-            this.smsCount[messOrCall.DateAndTime.Day]++;
+            if (messOrCall.IsSMS) this.smsCount[messOrCall.DateAndTime.Day]++;
             // Find next month items.
             upperIdx++;
             // Scans forward while items share the selected month and year. lowerIdx..upperIdx
