@@ -154,7 +154,7 @@ namespace BetterSMS.Tests
         List<string> Shown()
         {
             return Phone.Run(() => List.Items.Where(m => m.IsSMS)
-                .Select(m => m.AppMessFolderType + " " + ((SmsMessage)m.SysObject).Body).ToList());
+                .Select(m => m.AppMessFolderType + " " + new SmsMessage(m.ItemID).Body).ToList());
         }
 
         string Selected()
@@ -261,11 +261,15 @@ namespace BetterSMS.Tests
             Assert.False(Phone.Run(() => bar.Visible));
             Assert.Same(Field<MainMenu>(form, "mainMenu1"), Phone.Run(() => form.Menu));
 
+            // Switching keeps the unsent text as a draft.
             Phone.Incoming(John, "Hello?");
             Assert.True(Phone.WaitFor(() => bar.Visible));
+            Click("menuItemReply");
+            Phone.Run(() => Editor.Text = "Call you later");
             Click("menuItemSwitchTo");
             Assert.Equal(DialogResult.Retry, form.DialogResult);
             Assert.Equal("Smith, John", form.myContactSwitchTo.Name);
+            Assert.True(Phone.WaitFor(() => Shown().Contains("DRAFTS Call you later")));
         }
 
         static string Sms(int id, string from, string body)
@@ -425,6 +429,26 @@ namespace BetterSMS.Tests
             Key(calendar, Keys.Return);
             Assert.False(Phone.Run(() => calendar.Visible));
             Assert.Equal("Are we still on for Saturday?", Selected());
+        }
+
+        [Fact]
+        public void SendingWithoutADefaultNumberAsksForOneFirst()
+        {
+            Open(Data.Replace("</property></contact>", "</property><property name='HomeTelephoneNumber'>22 654 32 10</property></contact>"), "Nowak, Anna");
+            Click("menuItemChangeDefaultNo");
+            Click("menuItemReply");
+            Phone.Run(() => Editor.Text = "Hi");
+            // Without a number chosen nothing is sent and the text stays.
+            Modal(form, "menuItemSend", "StandInForm", DialogResult.Cancel);
+            Assert.Equal("Hi", Phone.Run(() => Editor.Visible ? Editor.Text : null));
+
+            Func<bool> done = Phone.Post(() => Field<MenuItem>(form, "menuItemSend").PerformClick());
+            ListBox numbers = Phone.Run(() => Shown("StandInForm").Controls.OfType<ListBox>().Single());
+            Phone.Run(() => numbers.SelectedIndex = numbers.FindString("HomeTelephoneNumber"));
+            Key(numbers, Keys.Return);
+            Assert.True(Phone.WaitFor(done));
+            Assert.Equal("22 654 32 10", form.myContact.DefaultPhoneNumber);
+            Assert.True(Phone.WaitFor(() => Shown().Contains("SENT Hi")));
         }
     }
 }
