@@ -120,7 +120,7 @@ namespace BetterSMS.Tests
         /// <summary>
         /// The modal window of that type, once it shows.
         /// </summary>
-        static Form Shown(string window)
+        static Form Window(string window)
         {
             Form f = null;
             Assert.True(Phone.WaitFor(() => (f = Phone.Open(window)) != null), window + " not shown");
@@ -133,7 +133,7 @@ namespace BetterSMS.Tests
         static void Modal(object owner, string menuItem, string window, DialogResult answer)
         {
             Func<bool> done = Phone.Post(() => Field<MenuItem>(owner, menuItem).PerformClick());
-            Form f = Shown(window);
+            Form f = Window(window);
             Phone.Run(() => f.DialogResult = answer);
             Assert.True(Phone.WaitFor(done));
         }
@@ -233,7 +233,7 @@ namespace BetterSMS.Tests
         {
             Open(Data, "Nowak, Anna");
             Func<bool> done = Phone.Post(() => Field<MenuItem>(form, "menuItemExportToFile").PerformClick());
-            Modal(Shown("ArchiveForm"), "menuItemExport", "MessageBoxForm", DialogResult.OK);
+            Modal(Window("ArchiveForm"), "menuItemExport", "MessageBoxForm", DialogResult.OK);
             Assert.True(Phone.WaitFor(done));
             string home = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             string file = Directory.GetFiles(home, "Nowak, Anna *.txt").Single();
@@ -272,21 +272,19 @@ namespace BetterSMS.Tests
             Assert.True(Phone.WaitFor(() => Shown().Contains("DRAFTS Call you later")));
         }
 
-        static string Sms(int id, string from, string body)
+        /// <summary>
+        /// A message from Anna, newer than those of Data.
+        /// </summary>
+        static string FromAnna(string body)
         {
-            return "<sms id='" + id + "' folder='Inbox' received='2026-12-06T10:0" + id % 10 + ":00' lastModified='2026-12-06T10:00:00' read='true'>"
-                + "<from address='" + from + "' name='' /><body>" + body + "</body></sms>";
-        }
-
-        static int LinkSelected(VirtualListViewCtrl list)
-        {
-            return Field<int>(list, "linkSelected");
+            return "<sms id='4' folder='Inbox' received='2026-12-06T10:00:00' lastModified='2026-12-06T10:00:00' read='true'>"
+                + "<from address='" + Anna + "' name='Nowak, Anna' /><body>" + body + "</body></sms>";
         }
 
         [Fact]
         public void LinksAreFoundInTheTextAndSteppedThroughByTheArrowKeys()
         {
-            Open(Data + Sms(4, Anna, "Mail anna@example.com or call 601 234 567, photos at www.example.com/album"), "Nowak, Anna");
+            Open(Data + FromAnna("Mail anna@example.com or call 601 234 567, photos at www.example.com/album"), "Nowak, Anna");
             // From the reply bar to the newest message, whose links are then stepped from the last.
             Key(List, Keys.Up);
             ConversationItem view = Phone.Run(() => List.Items[List.SelectedIndex].View);
@@ -299,20 +297,20 @@ namespace BetterSMS.Tests
             for (int i = 0; i < 4; i++)
             {
                 Key(List, Keys.Up);
-                steps[i] = LinkSelected(List);
+                steps[i] = Field<int>(List, "linkSelected");
             }
             Assert.Equal(new[] { 2, 1, 0, -1 }, steps);
             Assert.Equal("Thanks for Saturday", Selected());
             Key(List, Keys.Down);
             Key(List, Keys.Down);
-            Assert.Equal(0, LinkSelected(List));
+            Assert.Equal(0, Field<int>(List, "linkSelected"));
 
             // Enter on a link opens it: an address asks first while the option says so.
             GlobalOptions.warnURLNavigation.Value = true;
             Key(List, Keys.Down);
             Key(List, Keys.Down);
             Func<bool> done = Phone.Post(() => Key(List, Keys.Return));
-            Form confirm = Shown("UrlConfirm");
+            Form confirm = Window("UrlConfirm");
             Assert.Equal("www.example.com/album", Phone.Run(() => Field<Label>(confirm, "labelURL").Text));
             Phone.Run(() => Field<MenuItem>(confirm, "menuItemNo").PerformClick());
             Assert.True(Phone.WaitFor(done));
@@ -322,7 +320,7 @@ namespace BetterSMS.Tests
         public void EnterRollsALongMessageUpToTwoLinesAndBack()
         {
             string text = string.Join(" ", Enumerable.Repeat("We can meet at the old station after work.", 5));
-            Open(Data + Sms(4, Anna, text), "Nowak, Anna");
+            Open(Data + FromAnna(text), "Nowak, Anna");
             Key(List, Keys.Up);
             Func<ConversationItem> view = () => Phone.Run(() => List.Items[List.SelectedIndex].View);
             int lines = view().LineCount;
@@ -385,7 +383,7 @@ namespace BetterSMS.Tests
             Open(Data, "Nowak, Anna");
             Click("menuItemViewFilterFromMeMess");
             Func<bool> done = Phone.Post(() => Field<MenuItem>(form, "menuItemSearch").PerformClick());
-            Form search = Shown("SearchForm");
+            Form search = Window("SearchForm");
             TextBox pattern = Phone.Run(() => search.Controls.OfType<TextBox>().Single());
             Phone.Run(() => pattern.Text = "SATURDAY");
             Key(pattern, Keys.Return);
@@ -443,7 +441,8 @@ namespace BetterSMS.Tests
             Assert.Equal("Hi", Phone.Run(() => Editor.Visible ? Editor.Text : null));
 
             Func<bool> done = Phone.Post(() => Field<MenuItem>(form, "menuItemSend").PerformClick());
-            ListBox numbers = Phone.Run(() => Shown("StandInForm").Controls.OfType<ListBox>().Single());
+            Form picker = Window("StandInForm");
+            ListBox numbers = Phone.Run(() => picker.Controls.OfType<ListBox>().Single());
             Phone.Run(() => numbers.SelectedIndex = numbers.FindString("HomeTelephoneNumber"));
             Key(numbers, Keys.Return);
             Assert.True(Phone.WaitFor(done));
