@@ -10,4 +10,4 @@ tmp=$(mktemp -d)
 trap 'rm -rf "$tmp"' EXIT
 export HOME="$tmp/home" MONO_REGISTRY_PATH="$tmp/registry" MONO_IOMAP=all LD_LIBRARY_PATH="$out${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 mkdir -p "$HOME"
-xvfb-run -a mono "$runner" "$out/BetterSMS.Tests.dll" "$@"
+xvfb-run -a mono "$runner" "$out/BetterSMS.Tests.dll" -noshadow -noappdomain "$@"

@@ -18,10 +18,12 @@ namespace BetterSMS.Tests
         static Phone()
         {
             ManualResetEvent ready = new ManualResetEvent(false);
+            Control control = null;
+            // The thread sets a local: a static field would wait for this constructor to end.
             Thread thread = new Thread(delegate ()
             {
-                ui = new Control();
-                IntPtr handle = ui.Handle;
+                control = new Control();
+                IntPtr handle = control.Handle;
                 ready.Set();
                 // Not Application.Run: the program's own Main opens its message loop on this thread.
                 while (true)
@@ -34,6 +36,7 @@ namespace BetterSMS.Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             ready.WaitOne();
+            ui = control;
         }
 
         /// <summary>
@@ -81,7 +84,7 @@ namespace BetterSMS.Tests
         }
 
         /// <summary>
-        /// The open form of type T (a MessageBox's form is a MessageBox+MessageBoxForm), or null.
+        /// The visible open form whose type has this name (a MessageBox is a MessageBoxForm), or null.
         /// </summary>
         public static Form Open(string typeName)
         {
