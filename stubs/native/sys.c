@@ -4,11 +4,21 @@
  * state. */
 #include <stdint.h>
 #include <stdio.h>
+#include <stdlib.h>
 #include <string.h>
 #include <sys/stat.h>
 
 /* The phone's screen: QVGA portrait, and its scroll bars' width. */
 static const int screen_width = 240, screen_height = 320, scroll_bar_width = 13;
+
+/* The screen's orientation in degrees, set by the managed half (SystemSettings.ScreenOrientation):
+ * turned by 90 or 270 the screen is landscape. */
+static int screen_angle;
+
+void stand_in_rotate(int angle)
+{
+    screen_angle = angle;
+}
 
 enum { SM_CXSCREEN = 0, SM_CYSCREEN = 1, SM_CXVSCROLL = 2, SM_CYHSCROLL = 3, SM_CYVSCROLL = 20, SM_CXHSCROLL = 21 };
 
@@ -16,8 +26,8 @@ int GetSystemMetrics(int index)
 {
     switch (index)
     {
-        case SM_CXSCREEN: return screen_width;
-        case SM_CYSCREEN: return screen_height;
+        case SM_CXSCREEN: return screen_angle % 180 ? screen_height : screen_width;
+        case SM_CYSCREEN: return screen_angle % 180 ? screen_width : screen_height;
         case SM_CXVSCROLL: case SM_CYHSCROLL: case SM_CYVSCROLL: case SM_CXHSCROLL: return scroll_bar_width;
     }
     return 0;
@@ -153,6 +163,30 @@ int SHCreateShortcut(const char *shortcut, const char *target)
         return 0;
     fprintf(f, "%d#%s", (int)strlen(target), target);
     return fclose(f) == 0;
+}
+
+#define MAX_PATH 260
+enum { CSIDL_STARTUP = 7, CSIDL_STARTMENU = 11 };
+
+/* The phone's folders lie beside its data (BETTERSMS_DEVICE): \Windows\StartUp and
+ * \Windows\Start Menu, made on first use as a new phone has them, the Start Menu with its
+ * Contacts shortcut. */
+int SHGetSpecialFolderPath(void *owner, char *path, int folder, int create)
+{
+    const char *data = getenv("BETTERSMS_DEVICE"), *slash;
+    char shortcut[MAX_PATH + 16];
+    if (!data || (folder != CSIDL_STARTUP && folder != CSIDL_STARTMENU))
+        return 0;
+    slash = strrchr(data, '/');
+    snprintf(path, MAX_PATH, "%.*sWindows", slash ? (int)(slash - data + 1) : 0, data);
+    mkdir(path, 0777);
+    snprintf(path + strlen(path), MAX_PATH - strlen(path), "/%s", folder == CSIDL_STARTUP ? "StartUp" : "Start Menu");
+    if (mkdir(path, 0777) == 0 && folder == CSIDL_STARTMENU)
+    {
+        snprintf(shortcut, sizeof shortcut, "%s/contacts.lnk", path);
+        SHCreateShortcut(shortcut, ":MSCONTACTS");
+    }
+    return 1;
 }
 
 /* The notification tray: the phone shows its own notifications (the managed half tells it with

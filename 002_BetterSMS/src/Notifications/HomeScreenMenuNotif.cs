@@ -97,7 +97,7 @@ namespace Notifications
             Win32Common.SHFILEINFO shfileinfo = new Win32Common.SHFILEINFO();
             // The display name of the Start Menu Contacts shortcut becomes the label.
             // SHGetFileInfo returning 0 means failure.
-            string start = System.Environment.GetFolderPath(Environment.SpecialFolder.StartMenu) + "\\contacts.lnk";
+            string start = BetterSMS.Options.OptionsMain.GetFolderPath(Environment.SpecialFolder.StartMenu) + "\\contacts.lnk";
             int hr =
                 Win32Common.SHGetFileInfo(start,
                                 0,

@@ -7,6 +7,8 @@ using Win32;
 using Microsoft.WindowsCE.Forms;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
 using buttons = System.Windows.Forms.MessageBoxButtons;
 using Sensors;
 
@@ -137,7 +139,7 @@ namespace BetterSMS.Options
             else
                 comboBoxAutorotation.Enabled = false;
 
-            string startUpFolder = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
+            string startUpFolder = GetFolderPath(Environment.SpecialFolder.Startup);
             // This path must match the one in AddAutostart and RemoveAutoStart. The shortcut's
             // presence is the only record of start-at-boot.
             string Link = startUpFolder + "\\" + Program.APP_TITLE + ".lnk";
@@ -200,7 +202,7 @@ namespace BetterSMS.Options
 
         public static void AddAutostart()
         {
-            string startUpFolder = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
+            string startUpFolder = GetFolderPath(Environment.SpecialFolder.Startup);
             string Link = startUpFolder + "\\" + Program.APP_TITLE + ".lnk";
 
             bool shortcutExists = File.Exists(Link);
@@ -209,7 +211,7 @@ namespace BetterSMS.Options
                 return;
 
             Assembly asm = Assembly.GetExecutingAssembly();
-            string path = asm.GetName().CodeBase;
+            string path = asm.Location;
 
             // Quoted so that a path containing spaces stays one argument.
             if (!Aygshell.SHCreateShortcut(Link, "\"" + path + "\""))
@@ -218,9 +220,22 @@ namespace BetterSMS.Options
             }
         }
 
+        [DllImport("coredll.dll")]
+        static extern bool SHGetSpecialFolderPath(IntPtr hwndOwner, StringBuilder lpszPath, int nFolder, bool fCreate);
+
+        /// <summary>
+        /// The phone's folder, as its shell gives it (Mono has no Startup or Start Menu folder).
+        /// </summary>
+        public static string GetFolderPath(Environment.SpecialFolder folder)
+        {
+            StringBuilder path = new StringBuilder(260);
+            SHGetSpecialFolderPath(IntPtr.Zero, path, (int)folder, false);
+            return path.ToString();
+        }
+
         public static void RemoveAutoStart()
         {
-            string startUpFolder = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
+            string startUpFolder = GetFolderPath(Environment.SpecialFolder.Startup);
             string Link = startUpFolder + "\\" + Program.APP_TITLE + ".lnk";
 
             // Any failure to delete is caught and shown to the user, so Done carries on.
