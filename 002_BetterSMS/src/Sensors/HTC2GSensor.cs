@@ -30,7 +30,7 @@ namespace Sensors {
                 if (rk2 == null) throw new Exception();
 
                 System.Reflection.Assembly executingAssembly = System.Reflection.Assembly.GetExecutingAssembly();
-                string curFile = executingAssembly.GetName().CodeBase;
+                string curFile = executingAssembly.Location;
                 // Values are rewritten only if either one differs, so repeated starts with an
                 // unchanged path do not prompt again.
                 if (((string)rk1.GetValue(registryValue, "") != curFile) ||
@@ -73,7 +73,7 @@ namespace Sensors {
                 if (rk2 == null) throw new Exception();
 
                 System.Reflection.Assembly executingAssembly = System.Reflection.Assembly.GetExecutingAssembly();
-                string curFile = executingAssembly.GetName().CodeBase;
+                string curFile = executingAssembly.Location;
                 // Removal runs if either value still matches this app, and it asks for a reboot
                 // again.
                 if ((string)rk1.GetValue(registryValue, "") == curFile
