@@ -66,7 +66,7 @@ namespace BetterSMS
 
         // The phone's own messaging settings, kept where the phone keeps them.
         static MyRegistryKey smsUnicode = new MyRegistryKey("SMSUnicode", false, false, "Software\\Microsoft\\Inbox\\Settings");
-        static MyRegistryKey smsSentNotification = new MyRegistryKey("SMSSentNotification", false, false, "Software\\Microsoft\\Inbox\\Settings");
+        static MyRegistryKey smsNoSentMsg = new MyRegistryKey("SMSNoSentMsg", false, true, "System\\Inbox\\Settings");
 
         /// <summary>
         /// An outgoing call shorter than this counts as a short one, e.g. an answering machine.
@@ -164,18 +164,18 @@ namespace BetterSMS
 
         public static bool IsSetSentNotification()
         {
-            smsSentNotification.Load();
-            return smsSentNotification;
+            smsNoSentMsg.Load();
+            return !smsNoSentMsg;
         }
 
         public static void SwitchOnSentNotification()
         {
-            smsSentNotification.SaveIfDiff(true);
+            smsNoSentMsg.SaveIfDiff(false);
         }
 
         public static void SwitchOffSentNotification()
         {
-            smsSentNotification.SaveIfDiff(false);
+            smsNoSentMsg.SaveIfDiff(true);
         }
     }
 }
