@@ -142,10 +142,6 @@ namespace BetterSMS.Tests
         public void AnotherLanguageIsSavedAndItsRestartNoticeShown()
         {
             Settings();
-            // xunit runs a shadow copy of the program: its folder gets the program's language file.
-            string file = Path.Combine(Utils.GetAppPath(), "lang_PL.xml");
-            if (!File.Exists(file))
-                File.Copy(Path.Combine(Path.GetDirectoryName(new Uri(Program.Assembly.CodeBase).LocalPath), "lang_PL.xml"), file);
             try
             {
                 List<string> shown = Options(control => ((ComboBox)control("comboLang")).SelectedIndex = 1);
