@@ -30,6 +30,8 @@ namespace BetterSMS.Tests
         /// </summary>
         void Start(bool splash, bool menu)
         {
+            if (list != null)
+                Dispose();
             Phone.Data("<contact id='1' fileAs='Nowak, Anna'><property name='MobileTelephoneNumber'>" + Anna + "</property></contact>");
             Phone.Run(delegate
             {
