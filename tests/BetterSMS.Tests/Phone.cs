@@ -20,6 +20,8 @@ namespace BetterSMS.Tests
             // The thread must not touch Phone's fields: it would wait for this constructor to end.
             Control control = null;
             ManualResetEvent ready = new ManualResetEvent(false);
+            Control control = null;
+            // The thread sets a local: a static field would wait for this constructor to end.
             Thread thread = new Thread(delegate ()
             {
                 control = new Control();
@@ -84,7 +86,7 @@ namespace BetterSMS.Tests
         }
 
         /// <summary>
-        /// The open form of type T (a MessageBox's form is a MessageBox+MessageBoxForm), or null.
+        /// The visible open form whose type has this name (a MessageBox is a MessageBoxForm), or null.
         /// </summary>
         public static Form Open(string typeName)
         {
