@@ -33,6 +33,14 @@ namespace BetterSMS
             DialogResult = DialogResult.OK;
         }
 
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            // Enter, like the soft key, and Back close it.
+            if (e.KeyCode == Keys.Return || e.KeyCode == Keys.Escape)
+                DialogResult = DialogResult.OK;
+            base.OnKeyDown(e);
+        }
+
         private void InitializeComponent()
         {
             this.mainMenu1 = new MainMenu();

@@ -23,6 +23,8 @@ namespace BetterSMS
 
             textBoxLicence.Text = Program.lang.licenceAgreemContent.Replace("\n", Environment.NewLine);
             labelAccept.Text = String.Format(Program.lang.acceptLicence, Utils.AppVersion(3), SystemSettingsHelper.Platform);
+            // The text is only read: entering it selects nothing.
+            textBoxLicence.GotFocus += delegate { textBoxLicence.Select(0, 0); };
         }
 
         private void menuItemAccept_Click(object sender, EventArgs e)
