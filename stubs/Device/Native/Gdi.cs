@@ -133,7 +133,11 @@ namespace Device.Native
                 if (dc.hdc == IntPtr.Zero)
                 {
                     Point origin = dc.window == null ? Point.Empty : dc.window.PointToScreen(Point.Empty);
-                    g.CopyFromScreen(origin.X + x, origin.Y + y, 0, 0, bmp.Size);
+                    // Only the part on the screen is there to read.
+                    Rectangle source = new Rectangle(origin.X + x, origin.Y + y, width, height);
+                    Rectangle shown = Rectangle.Intersect(source, Screen.PrimaryScreen.Bounds);
+                    if (!shown.IsEmpty)
+                        g.CopyFromScreen(shown.X, shown.Y, shown.X - source.X, shown.Y - source.Y, shown.Size);
                 }
                 else
                 {

@@ -135,9 +135,8 @@ namespace Device.Native
             edit.Visible = (style & WS_VISIBLE) != 0;
             edit.Bounds = new Rectangle(x, y, width, height);
             edit.Text = windowName;
+            // A new child window is at the bottom of its siblings.
             edit.Parent = Control.FromHandle(parent);
-            // A new window is on top of its siblings.
-            edit.BringToFront();
             return edit.Handle;
         }
 
@@ -414,20 +413,30 @@ namespace Device.Native
         /// <summary>
         /// The phone's Back key, Escape here, comes to a form with its own window procedure as
         /// WM_HOTKEY (the key in the high word, MOD_KEYUP on release); if the procedure passes it
-        /// on, the key goes its usual way.
+        /// on, the key goes its usual way. While the form's menu is open the key is the menu's. A
+        /// press is one window's: a release whose key went down elsewhere (in a window or menu
+        /// that closed on it) is dropped.
         /// </summary>
         class BackKey : IMessageFilter
         {
+            static readonly PropertyInfo menuTracker = typeof(Control).GetProperty("ActiveTracker", BindingFlags.Instance | BindingFlags.NonPublic);
+            IntPtr pressedIn;
+
             public bool PreFilterMessage(ref Message m)
             {
                 if ((m.Msg != WM_KEYDOWN && m.Msg != WM_KEYUP) || (int)(long)m.WParam != VK_ESCAPE)
                     return false;
                 Control c = Control.FromHandle(m.HWnd);
                 Form form = c == null ? null : c.FindForm();
-                if (form == null || !procs.ContainsKey(form.Handle))
+                IntPtr window = form == null || menuTracker.GetValue(form, null) != null ? IntPtr.Zero : form.Handle;
+                if (m.Msg == WM_KEYDOWN)
+                    pressedIn = window;
+                else if (window != pressedIn)
+                    return true;
+                if (!procs.ContainsKey(window))
                     return false;
                 bool passedOn = false;
-                Route(form.Handle, WM_HOTKEY, 0, VK_ESCAPE << 16 | (m.Msg == WM_KEYUP ? MOD_KEYUP : 0), () => { passedOn = true; return 0; });
+                Route(window, WM_HOTKEY, 0, VK_ESCAPE << 16 | (m.Msg == WM_KEYUP ? MOD_KEYUP : 0), () => { passedOn = true; return 0; });
                 return !passedOn;
             }
         }
@@ -451,6 +460,14 @@ namespace Device.Native
                 if (Array.IndexOf(routed, m.Msg) < 0)
                 {
                     base.WndProc(ref m);
+                    return;
+                }
+                if (m.Msg == WM_SETFOCUS || m.Msg == WM_KILLFOCUS)
+                {
+                    // The phone tells a window of a focus change once the focus has moved, so
+                    // GetFocus already answers the new focus.
+                    base.WndProc(ref m);
+                    Route(Handle, m.Msg, (int)(long)m.WParam, (int)(long)m.LParam, () => 0);
                     return;
                 }
                 if (m.Msg == WM_PAINT)
