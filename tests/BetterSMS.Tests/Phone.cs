@@ -17,11 +17,13 @@ namespace BetterSMS.Tests
 
         static Phone()
         {
+            // The thread must not touch Phone's fields: it would wait for this constructor to end.
+            Control control = null;
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread thread = new Thread(delegate ()
             {
-                ui = new Control();
-                IntPtr handle = ui.Handle;
+                control = new Control();
+                IntPtr handle = control.Handle;
                 ready.Set();
                 // Not Application.Run: the program's own Main opens its message loop on this thread.
                 while (true)
@@ -34,6 +36,7 @@ namespace BetterSMS.Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             ready.WaitOne();
+            ui = control;
         }
 
         /// <summary>
