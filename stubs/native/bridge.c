@@ -6,12 +6,13 @@
  * `assembly_file`, which lies in this library's own folder (beside the program), and its static
  * `Register(IntPtr table)` writes Marshal.GetFunctionPointerForDelegate of delegates it keeps in
  * static fields into the table, one IntPtr per member, in the order of the C struct. The
- * assembly is opened in Mono's root domain through Mono's embedding API, found in the running
- * process with dlsym. Function pointers that came from managed code (window procedures, the
- * message store's advise callbacks) are called from C, never turned back into delegates: a
- * managed half that has one to call hands it to an exported C function through
- * [DllImport("libdevice.so")] (CallWindowProc in win.c); the managed halves tell the C files of
- * events the same way (stand_in_store_changed in mh1.c, stand_in_show_notification in sys.c). */
+ * assembly is opened in the application domain of the first call (the program's) through Mono's
+ * embedding API, found in the running process with dlsym. Function pointers that came from
+ * managed code (window procedures, the message store's advise callbacks) are called from C, never
+ * turned back into delegates: a managed half that has one to call hands it to an exported C
+ * function through [DllImport("libdevice.so")] (CallWindowProc in win.c); the managed halves tell
+ * the C files of events the same way (stand_in_store_changed in mh1.c, stand_in_show_notification
+ * in sys.c). */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <limits.h>
@@ -20,7 +21,7 @@
 #include <string.h>
 #include "bridge.h"
 
-typedef void *(*get_root_domain_fn)(void);
+typedef void *(*get_domain_fn)(void);
 typedef void *(*thread_attach_fn)(void *domain);
 typedef void *(*assembly_open_fn)(void *domain, const char *name);
 typedef void *(*get_image_fn)(void *assembly);
@@ -35,7 +36,7 @@ void stand_in_register(const char *assembly_file, const char *name_space, const 
     void *domain, *assembly, *klass, *method, *exc = NULL;
     void *args[1] = { &table };
 
-    get_root_domain_fn get_root_domain = (get_root_domain_fn)dlsym(RTLD_DEFAULT, "mono_get_root_domain");
+    get_domain_fn get_domain = (get_domain_fn)dlsym(RTLD_DEFAULT, "mono_domain_get");
     thread_attach_fn thread_attach = (thread_attach_fn)dlsym(RTLD_DEFAULT, "mono_thread_attach");
     assembly_open_fn assembly_open = (assembly_open_fn)dlsym(RTLD_DEFAULT, "mono_domain_assembly_open");
     get_image_fn get_image = (get_image_fn)dlsym(RTLD_DEFAULT, "mono_assembly_get_image");
@@ -49,7 +50,7 @@ void stand_in_register(const char *assembly_file, const char *name_space, const 
     folder_end = folder_end ? folder_end + 1 : path;
     snprintf(folder_end, sizeof path - (folder_end - path), "%s", assembly_file);
 
-    domain = get_root_domain();
+    domain = get_domain();
     thread_attach(domain);
     assembly = assembly_open(domain, path);
     klass = assembly ? class_from_name(get_image(assembly), name_space, class_name) : NULL;

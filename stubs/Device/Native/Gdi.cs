@@ -296,8 +296,8 @@ namespace Device.Native
                     Rectangle rect = Rectangle.FromLTRB(Marshal.ReadInt32(from), Marshal.ReadInt32(from, 4), Marshal.ReadInt32(to), Marshal.ReadInt32(to, 4));
                     if (rect.Width <= 0 || rect.Height <= 0)
                         continue;
-                    using (LinearGradientBrush brush = new LinearGradientBrush(rect, VertexColor(from), VertexColor(to),
-                        mode == 0 ? LinearGradientMode.Horizontal : LinearGradientMode.Vertical))
+                    using (LinearGradientBrush brush = new LinearGradientBrush(rect.Location,
+                        mode == 0 ? new Point(rect.Right, rect.Top) : new Point(rect.Left, rect.Bottom), VertexColor(from), VertexColor(to)))
                     {
                         brush.WrapMode = WrapMode.TileFlipXY;
                         g.FillRectangle(brush, rect);
