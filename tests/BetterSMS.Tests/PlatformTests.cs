@@ -287,24 +287,30 @@ namespace BetterSMS.Tests
         }
 
         [Fact]
-        public void SnapshotOfAFormLargerThanTheScreenKeepsItsSize()
+        public void CalendarBackgroundIsTheFormDimmedEvenPastTheScreenEdge()
         {
             Form form = new Form();
             try
             {
                 Bitmap bmp = Phone.Run(delegate ()
                 {
+                    InitGlobals();
                     form.BackColor = Color.Red;
                     form.StartPosition = FormStartPosition.Manual;
                     form.Location = Point.Empty;
                     form.Show();
                     form.Size = Screen.PrimaryScreen.Bounds.Size + new Size(100, 100);
                     form.Refresh();
-                    // The calendar's background, as the conversation takes it.
-                    return BmpOperation.CreateBmpFromWindow(form);
+                    // As the conversation takes it: the calendar draws it only when it has the
+                    // calendar's size, the form's client area.
+                    Bitmap b = BmpOperation.CreateBmpFromWindow(form);
+                    BmpOperation.FillRectangleBlend(b, 0, 0, b.Width, b.Height, Color.Black, 128);
+                    return b;
                 });
-                Assert.Equal(form.Size, bmp.Size);
-                Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(20, 20).ToArgb());
+                Assert.Equal(form.ClientSize, bmp.Size);
+                Screen screen = Screen.PrimaryScreen;
+                foreach (Point p in new[] { new Point(0, 0), new Point(bmp.Width / 2, bmp.Height / 4), new Point(screen.Bounds.Width / 2, screen.Bounds.Height - 40) })
+                    Assert.True(Math.Abs(bmp.GetPixel(p.X, p.Y).R - 127) <= 2 && bmp.GetPixel(p.X, p.Y).G == 0, "half red at " + p + ": " + bmp.GetPixel(p.X, p.Y));
             }
             finally
             {

@@ -171,12 +171,12 @@ namespace Gfx
 			{
 				CompatibleDCHandle = Win32.Win32GDI.GetDC(hDC);
 				HdcDesktopCompat = Win32.Win32GDI.CreateCompatibleDC(CompatibleDCHandle);
-				// The size is the whole form, including its non-client area, starting at the DC
-				// origin.
-				HdcCompatBmp = Win32.Win32GDI.CreateCompatibleBitmap(CompatibleDCHandle, form.Width, form.Height);
+				// The size is the form's client area (the whole form on the phone), starting at the
+				// DC origin.
+				HdcCompatBmp = Win32.Win32GDI.CreateCompatibleBitmap(CompatibleDCHandle, form.ClientSize.Width, form.ClientSize.Height);
 				previousCompatBmp = Win32.Win32GDI.SelectObject(HdcDesktopCompat, HdcCompatBmp);
 
-				Win32.Win32GDI.BitBlt(HdcDesktopCompat, 0, 0, form.Width, form.Height,
+				Win32.Win32GDI.BitBlt(HdcDesktopCompat, 0, 0, form.ClientSize.Width, form.ClientSize.Height,
 					CompatibleDCHandle, 0, 0, Win32.Win32GDI.CopyPixelOperation.SRCCOPY);
 
 				// now select the previously selected object back into the DC before deleting.

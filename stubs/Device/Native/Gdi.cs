@@ -271,14 +271,21 @@ namespace Device.Native
             }
             else
                 matrix.Matrix33 = alpha;
-            using (Bitmap bmp = Read(src, xSrc, ySrc, widthSrc, heightSrc))
+            using (Bitmap source = Read(src, xSrc, ySrc, widthSrc, heightSrc))
+            using (Bitmap bmp = new Bitmap(width, height))
             using (Graphics g = DrawOn(hdc))
             using (ImageAttributes attributes = new ImageAttributes())
             {
+                // Stretched first, with whole pixels: drawn with attributes, GDI+ would filter the
+                // stretch and fade its edges.
+                using (Graphics stretch = Graphics.FromImage(bmp))
+                {
+                    stretch.InterpolationMode = InterpolationMode.NearestNeighbor;
+                    stretch.PixelOffsetMode = PixelOffsetMode.Half;
+                    stretch.DrawImage(source, new Rectangle(0, 0, width, height));
+                }
                 attributes.SetColorMatrix(matrix);
-                g.InterpolationMode = InterpolationMode.NearestNeighbor;
-                g.PixelOffsetMode = PixelOffsetMode.Half;
-                g.DrawImage(bmp, new Rectangle(x, y, width, height), 0, 0, widthSrc, heightSrc, GraphicsUnit.Pixel, attributes);
+                g.DrawImage(bmp, new Rectangle(x, y, width, height), 0, 0, width, height, GraphicsUnit.Pixel, attributes);
             }
             return true;
         }
