@@ -174,7 +174,7 @@ namespace BetterSMS.Tests
             try
             {
                 // Created in the Outbox, then moved to Sent Items.
-                Assert.True(Phone.WaitFor(() => Sent(list, "Nowak, Anna", "See you at 7", SysMessFolderType.SENT)));
+                Assert.True(Phone.WaitFor(() => Sent(list, "Nowak, Anna", "See you at 7")));
             }
             finally
             {
@@ -280,6 +280,7 @@ namespace BetterSMS.Tests
             }
             finally
             {
+                Phone.Run(other.Dispose);
                 Phone.Run(form.Close);
                 Phone.WaitFor(shown);
                 Phone.Run(form.Dispose);
@@ -318,10 +319,13 @@ namespace BetterSMS.Tests
             }
         }
 
-        static bool Sent(MyContactCollection list, string name, string body, SysMessFolderType folder)
+        /// <summary>
+        /// Whether the list shows the SMS as sent, under the contact.
+        /// </summary>
+        static bool Sent(MyContactCollection list, string name, string body)
         {
             MyContact mc = list.Find(c => c.Name == name);
-            return mc != null && mc.MocList.Exists(moc => moc.SysFolderType == folder && new SmsMessage(moc.ItemID).Body == body);
+            return mc != null && mc.MocList.Exists(moc => moc.SysFolderType == SysMessFolderType.SENT && new SmsMessage(moc.ItemID).Body == body);
         }
     }
 }
