@@ -133,7 +133,11 @@ namespace Device.Native
                 if (dc.hdc == IntPtr.Zero)
                 {
                     Point origin = dc.window == null ? Point.Empty : dc.window.PointToScreen(Point.Empty);
-                    g.CopyFromScreen(origin.X + x, origin.Y + y, 0, 0, bmp.Size);
+                    // Only the part on the screen is there to read.
+                    Rectangle source = new Rectangle(origin.X + x, origin.Y + y, width, height);
+                    Rectangle shown = Rectangle.Intersect(source, Screen.PrimaryScreen.Bounds);
+                    if (!shown.IsEmpty)
+                        g.CopyFromScreen(shown.X, shown.Y, shown.X - source.X, shown.Y - source.Y, shown.Size);
                 }
                 else
                 {
@@ -267,14 +271,21 @@ namespace Device.Native
             }
             else
                 matrix.Matrix33 = alpha;
-            using (Bitmap bmp = Read(src, xSrc, ySrc, widthSrc, heightSrc))
+            using (Bitmap source = Read(src, xSrc, ySrc, widthSrc, heightSrc))
+            using (Bitmap bmp = new Bitmap(width, height))
             using (Graphics g = DrawOn(hdc))
             using (ImageAttributes attributes = new ImageAttributes())
             {
+                // Stretched first, with whole pixels: drawn with attributes, GDI+ would filter the
+                // stretch and fade its edges.
+                using (Graphics stretch = Graphics.FromImage(bmp))
+                {
+                    stretch.InterpolationMode = InterpolationMode.NearestNeighbor;
+                    stretch.PixelOffsetMode = PixelOffsetMode.Half;
+                    stretch.DrawImage(source, new Rectangle(0, 0, width, height));
+                }
                 attributes.SetColorMatrix(matrix);
-                g.InterpolationMode = InterpolationMode.NearestNeighbor;
-                g.PixelOffsetMode = PixelOffsetMode.Half;
-                g.DrawImage(bmp, new Rectangle(x, y, width, height), 0, 0, widthSrc, heightSrc, GraphicsUnit.Pixel, attributes);
+                g.DrawImage(bmp, new Rectangle(x, y, width, height), 0, 0, width, height, GraphicsUnit.Pixel, attributes);
             }
             return true;
         }
@@ -292,8 +303,8 @@ namespace Device.Native
                     Rectangle rect = Rectangle.FromLTRB(Marshal.ReadInt32(from), Marshal.ReadInt32(from, 4), Marshal.ReadInt32(to), Marshal.ReadInt32(to, 4));
                     if (rect.Width <= 0 || rect.Height <= 0)
                         continue;
-                    using (LinearGradientBrush brush = new LinearGradientBrush(rect, VertexColor(from), VertexColor(to),
-                        mode == 0 ? LinearGradientMode.Horizontal : LinearGradientMode.Vertical))
+                    using (LinearGradientBrush brush = new LinearGradientBrush(rect.Location,
+                        mode == 0 ? new Point(rect.Right, rect.Top) : new Point(rect.Left, rect.Bottom), VertexColor(from), VertexColor(to)))
                     {
                         brush.WrapMode = WrapMode.TileFlipXY;
                         g.FillRectangle(brush, rect);
