@@ -17,11 +17,13 @@ namespace BetterSMS.Tests
 
         static Phone()
         {
+            // The thread must not touch Phone's fields: it would wait for this constructor to end.
+            Control control = null;
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread thread = new Thread(delegate ()
             {
-                ui = new Control();
-                IntPtr handle = ui.Handle;
+                control = new Control();
+                IntPtr handle = control.Handle;
                 ready.Set();
                 Application.Run();
             });
@@ -29,6 +31,7 @@ namespace BetterSMS.Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             ready.WaitOne();
+            ui = control;
         }
 
         /// <summary>
