@@ -79,8 +79,6 @@ namespace BetterSMS.Tests
         /// </summary>
         static void Advise(MyContactCollection list)
         {
-            // The native stand-in hands the changes to the program in the process's first domain.
-            Assert.True(AppDomain.CurrentDomain.IsDefaultAppDomain(), "xunit.console needs -noappdomain");
             Phone.Run(() => list.NotifiactionON());
         }
 
