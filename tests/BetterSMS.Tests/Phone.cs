@@ -17,8 +17,6 @@ namespace BetterSMS.Tests
 
         static Phone()
         {
-            // The thread must not touch Phone's fields: it would wait for this constructor to end.
-            Control control = null;
             ManualResetEvent ready = new ManualResetEvent(false);
             Control control = null;
             // The thread sets a local: a static field would wait for this constructor to end.
