@@ -18,6 +18,8 @@ namespace BetterSMS.Tests
         static Phone()
         {
             ManualResetEvent ready = new ManualResetEvent(false);
+            Control control = null;
+            // The thread sets a local: a static field would wait for this constructor to end.
             Thread thread = new Thread(delegate ()
             {
                 control = new Control();
