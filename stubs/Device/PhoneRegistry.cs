@@ -32,11 +32,9 @@ namespace Device
             SetIfAbsent(Registry.CurrentUser, @"ControlPanel\Notifications\{A877D65B-239C-47a7-9304-0D347F580408}", "Options", 9, RegistryValueKind.DWord);
             // The home screen's soft key shows the Contacts shortcut.
             SetIfAbsent(Registry.CurrentUser, @"System\State\Shell", "Most Recent Event",
-                Encoding.Unicode.GetBytes("\0\0\0\0Contacts\0:MSCONTACTS\0\0"), RegistryValueKind.Binary);
-            // The G-sensor: portrait, and the keys its newer driver lists applications in.
+                Encoding.Unicode.GetBytes("\0\0\0\0contacts\0:MSCONTACTS\0\0"), RegistryValueKind.Binary);
+            // The G-sensor (the first HTC kind; the phone has no newer driver): portrait.
             SetIfAbsent(Registry.LocalMachine, @"Software\HTC\HTCSensor\GSensor", "EventChanged", 2, RegistryValueKind.DWord);
-            Registry.CurrentUser.CreateSubKey(@"Software\HTC\HTCSensor\GSensor\ModuleName").Close();
-            Registry.CurrentUser.CreateSubKey(@"Software\HTC\HTCSensor\GSensor\WhiteList").Close();
         }
 
         static void SetIfAbsent(RegistryKey root, string key, string name, object value, RegistryValueKind kind)
