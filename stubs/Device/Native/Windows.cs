@@ -299,7 +299,11 @@ namespace Device.Native
                 edit.settingText = true;
             c.Text = text;
             if (edit != null)
+            {
+                // As the phone's edit control: the caret at the start, nothing selected.
+                edit.Select(0, 0);
                 edit.settingText = false;
+            }
             return true;
         }
 
