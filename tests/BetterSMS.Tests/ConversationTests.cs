@@ -32,7 +32,6 @@ namespace BetterSMS.Tests
     <from address='" + Anna + @"' name='Nowak, Anna' /><body>Thanks for Saturday</body></sms>";
 
         const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
-        static readonly Type program = typeof(ConversationForm).Assembly.GetType("BetterSMS.Program");
         static readonly MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
 
         MainContactForm main;
@@ -46,8 +45,7 @@ namespace BetterSMS.Tests
             Phone.Data(data);
             Phone.Run(delegate
             {
-                if (program.GetField("imageHiLowAssembly").GetValue(null) == null)
-                    program.GetMethod("InitGlobals", Members).Invoke(null, null);
+                Phone.InitGlobals();
                 GlobalOptions.LoadFromRegistry();
                 GlobalOptions.firstTimeMain.Value = false;
                 GlobalOptions.firstTimeConversation.Value = false;
@@ -89,8 +87,7 @@ namespace BetterSMS.Tests
 
         static string Lang(string name)
         {
-            object lang = program.GetField("lang").GetValue(null);
-            return (string)lang.GetType().GetField(name).GetValue(lang);
+            return (string)typeof(LocalString).GetField(name).GetValue(Phone.Lang);
         }
 
         void Click(string menuItem)
@@ -118,22 +115,12 @@ namespace BetterSMS.Tests
         }
 
         /// <summary>
-        /// The modal window of that type, once it shows.
-        /// </summary>
-        static Form Window(string window)
-        {
-            Form f = null;
-            Assert.True(Phone.WaitFor(() => (f = Phone.Open(window)) != null), window + " not shown");
-            return f;
-        }
-
-        /// <summary>
         /// Clicks a menu item that opens a modal window, and answers the window.
         /// </summary>
         static void Modal(object owner, string menuItem, string window, DialogResult answer)
         {
             Func<bool> done = Phone.Post(() => Field<MenuItem>(owner, menuItem).PerformClick());
-            Form f = Window(window);
+            Form f = Phone.Window(window);
             Phone.Run(() => f.DialogResult = answer);
             Assert.True(Phone.WaitFor(done));
         }
@@ -233,7 +220,7 @@ namespace BetterSMS.Tests
         {
             Open(Data, "Nowak, Anna");
             Func<bool> done = Phone.Post(() => Field<MenuItem>(form, "menuItemExportToFile").PerformClick());
-            Modal(Window("ArchiveForm"), "menuItemExport", "MessageBoxForm", DialogResult.OK);
+            Modal(Phone.Window("ArchiveForm"), "menuItemExport", "MessageBoxForm", DialogResult.OK);
             Assert.True(Phone.WaitFor(done));
             string home = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             string file = Directory.GetFiles(home, "Nowak, Anna *.txt").Single();
@@ -310,7 +297,7 @@ namespace BetterSMS.Tests
             Key(List, Keys.Down);
             Key(List, Keys.Down);
             Func<bool> done = Phone.Post(() => Key(List, Keys.Return));
-            Form confirm = Window("UrlConfirm");
+            Form confirm = Phone.Window("UrlConfirm");
             Assert.Equal("www.example.com/album", Phone.Run(() => Field<Label>(confirm, "labelURL").Text));
             Phone.Run(() => Field<MenuItem>(confirm, "menuItemNo").PerformClick());
             Assert.True(Phone.WaitFor(done));
@@ -383,7 +370,7 @@ namespace BetterSMS.Tests
             Open(Data, "Nowak, Anna");
             Click("menuItemViewFilterFromMeMess");
             Func<bool> done = Phone.Post(() => Field<MenuItem>(form, "menuItemSearch").PerformClick());
-            Form search = Window("SearchForm");
+            Form search = Phone.Window("SearchForm");
             TextBox pattern = Phone.Run(() => search.Controls.OfType<TextBox>().Single());
             Phone.Run(() => pattern.Text = "SATURDAY");
             Key(pattern, Keys.Return);
@@ -441,7 +428,7 @@ namespace BetterSMS.Tests
             Assert.Equal("Hi", Phone.Run(() => Editor.Visible ? Editor.Text : null));
 
             Func<bool> done = Phone.Post(() => Field<MenuItem>(form, "menuItemSend").PerformClick());
-            Form picker = Window("StandInForm");
+            Form picker = Phone.Window("StandInForm");
             ListBox numbers = Phone.Run(() => picker.Controls.OfType<ListBox>().Single());
             Phone.Run(() => numbers.SelectedIndex = numbers.FindString("HomeTelephoneNumber"));
             Key(numbers, Keys.Return);

@@ -63,15 +63,7 @@ namespace BetterSMS.Tests
         static MyContactCollection Load(params string[] elements)
         {
             Phone.Data(string.Join("\n", elements));
-            return Phone.Run(delegate ()
-            {
-                OutlookSession outlook = new OutlookSession();
-                typeof(MyContact).Assembly.GetType("BetterSMS.Program").GetField("outlook").SetValue(null, outlook);
-                SysMessFolders.Init(outlook.SmsAccount);
-                MyContactCollection list = new MyContactCollection();
-                list.LoadFromSystem(new ProgressBar(), new Label());
-                return list;
-            });
+            return Phone.Run(() => Phone.Session());
         }
 
         /// <summary>

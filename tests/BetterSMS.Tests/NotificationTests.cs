@@ -35,18 +35,12 @@ namespace BetterSMS.Tests
             Phone.Data("<contact id='1' fileAs='Nowak, Anna'><property name='MobileTelephoneNumber'>" + Anna + "</property></contact>");
             Phone.Run(delegate
             {
-                Type program = OptionsTests.Program;
-                if (program.GetField("imageHiLowAssembly").GetValue(null) == null)
-                    program.GetMethod("InitGlobals", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+                Phone.InitGlobals();
                 Assert.Equal(WinCEPlatform.Smartphone, SystemSettingsHelper.Platform);
                 GlobalOptions.LoadFromRegistry();
                 GlobalOptions.homeScreenSplash.SaveIfDiff(splash);
                 GlobalOptions.homeScreenMenu.SaveIfDiff(menu);
-                OutlookSession outlook = new OutlookSession();
-                program.GetField("outlook").SetValue(null, outlook);
-                SysMessFolders.Init(outlook.SmsAccount);
-                list = new MyContactCollection();
-                list.LoadFromSystem(new ProgressBar(), new Label());
+                list = Phone.Session();
                 list.NotifiactionON();
                 MyContactCollection.MOCInserted += Inserted;
                 NotifMain.SwitchOff();
@@ -119,7 +113,7 @@ namespace BetterSMS.Tests
             Assert.Equal("Are you coming?", texts[2]);
 
             // Reply asks the main screen (Program.ReplyRqst) for the sender's conversation.
-            FieldInfo handlers = OptionsTests.Program.GetField("ReplyRqstHandler", BindingFlags.Static | BindingFlags.NonPublic);
+            FieldInfo handlers = Phone.Program.GetField("ReplyRqstHandler", BindingFlags.Static | BindingFlags.NonPublic);
             object mainScreens = handlers.GetValue(null);
             object replyTo = null;
             handlers.SetValue(null, new EventHandler((sender, e) => replyTo = ((EventArgsO)e).obj));
@@ -164,7 +158,7 @@ namespace BetterSMS.Tests
         {
             Start(false, true);
             Sms("Home screen");
-            Assert.Equal("\0\0\0\0SMS\0" + OptionsTests.Program.Assembly.ManifestModule.FullyQualifiedName + "\0\0", MostRecentEvent());
+            Assert.Equal("\0\0\0\0SMS\0" + Phone.Program.Assembly.ManifestModule.FullyQualifiedName + "\0\0", MostRecentEvent());
 
             // As the main screen does when it comes to the front.
             Phone.Run(() => NotifMain.Clear());

@@ -20,16 +20,6 @@ namespace BetterSMS.Tests
     {
         const string GSensorKey = @"HKEY_LOCAL_MACHINE\Software\HTC\HTCSensor\GSensor";
 
-        internal static readonly Type Program = typeof(MyContact).Assembly.GetType("BetterSMS.Program");
-
-        /// <summary>
-        /// The program's strings (Program.lang).
-        /// </summary>
-        internal static LocalString Lang
-        {
-            get { return (LocalString)Program.GetField("lang").GetValue(null); }
-            set { Program.GetField("lang").SetValue(null, value); }
-        }
 
         /// <summary>
         /// Opens the dialog as the menus do (every page initialised), lets change set its controls,
@@ -86,13 +76,13 @@ namespace BetterSMS.Tests
                 GlobalOptions.LoadFromRegistry();
                 GlobalOptions.language.SaveIfDiff("EN");
                 GlobalOptions.autoRotation.SaveIfDiff(false);
-                Lang = new LocalString();
+                Phone.Lang = new LocalString();
             });
         }
 
         static object GSensor(string method)
         {
-            return Program.Assembly.GetType("Sensors.GSensor").GetMethod(method).Invoke(null, null);
+            return Phone.Program.Assembly.GetType("Sensors.GSensor").GetMethod(method).Invoke(null, null);
         }
 
         [Fact]
@@ -126,7 +116,7 @@ namespace BetterSMS.Tests
             bool shown = false;
 
             Options(control => ((CheckBox)control("checkBoxAutostart")).Checked = true);
-            Assert.Contains(Program.Assembly.Location, File.ReadAllText(link));
+            Assert.Contains(Phone.Program.Assembly.Location, File.ReadAllText(link));
 
             Options(control =>
             {
@@ -201,7 +191,7 @@ namespace BetterSMS.Tests
                 });
                 GlobalOptions.LoadFromRegistry();
                 Assert.False((bool)GlobalOptions.autoRotation);
-                Assert.Equal(new[] { type == 0 ? Lang.canNotSetAutoRot : Lang.canNotSetAutoRot2 }, shown);
+                Assert.Equal(new[] { type == 0 ? Phone.Lang.canNotSetAutoRot : Phone.Lang.canNotSetAutoRot2 }, shown);
             }
         }
     }

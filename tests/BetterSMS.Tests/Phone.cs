@@ -1,8 +1,11 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
+using InTheHand.WindowsMobile.PocketOutlook;
+using Xunit;
 
 namespace BetterSMS.Tests
 {
@@ -14,6 +17,44 @@ namespace BetterSMS.Tests
     {
         static Control ui;
         static string dir;
+
+        /// <summary>
+        /// The program's own class Program (internal), reached by reflection.
+        /// </summary>
+        public static readonly Type Program = typeof(GlobalOptions).Assembly.GetType("BetterSMS.Program");
+
+        /// <summary>
+        /// The program's strings (Program.lang).
+        /// </summary>
+        public static LocalString Lang
+        {
+            get { return (LocalString)Program.GetField("lang").GetValue(null); }
+            set { Program.GetField("lang").SetValue(null, value); }
+        }
+
+        /// <summary>
+        /// On the UI thread: the globals the program sets first at its start (screen, DPI, image
+        /// assemblies), once.
+        /// </summary>
+        public static void InitGlobals()
+        {
+            if (Program.GetField("imageHiLowAssembly").GetValue(null) == null)
+                Program.GetMethod("InitGlobals", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+        }
+
+        /// <summary>
+        /// On the UI thread: opens the program's session on the device data and loads the
+        /// conversation list, as the main screen does.
+        /// </summary>
+        public static MyContactCollection Session()
+        {
+            OutlookSession outlook = new OutlookSession();
+            Program.GetField("outlook").SetValue(null, outlook);
+            SysMessFolders.Init(outlook.SmsAccount);
+            MyContactCollection list = new MyContactCollection();
+            list.LoadFromSystem(new ProgressBar(), new Label());
+            return list;
+        }
 
         static Phone()
         {
@@ -95,6 +136,16 @@ namespace BetterSMS.Tests
                         return f;
                 return null;
             });
+        }
+
+        /// <summary>
+        /// The visible form of that type, once it shows.
+        /// </summary>
+        public static Form Window(string typeName, int milliseconds = 5000)
+        {
+            Form f = null;
+            Assert.True(WaitFor(() => (f = Open(typeName)) != null, milliseconds), typeName + " not shown");
+            return f;
         }
 
         /// <summary>

@@ -21,7 +21,6 @@ namespace BetterSMS.Tests
     {
         const int WM_KEYDOWN = 0x0100, WM_KEYUP = 0x0101, WM_CHAR = 0x0102, VK_ESCAPE = 0x1B;
 
-        static readonly Type program = typeof(Utils).Assembly.GetType("BetterSMS.Program");
         static readonly Type editorType = typeof(Utils).Assembly.GetType("BetterSMS.NewSMSTxtBox");
         static readonly MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
         static readonly Type msgType = typeof(Control).Assembly.GetType("System.Windows.Forms.Msg");
@@ -33,8 +32,7 @@ namespace BetterSMS.Tests
         /// </summary>
         static void InitGlobals()
         {
-            if (program.GetField("imageHiLowAssembly").GetValue(null) == null)
-                program.GetMethod("InitGlobals", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            Phone.InitGlobals();
             GlobalOptions.LoadFromRegistry();
         }
 
@@ -162,11 +160,7 @@ namespace BetterSMS.Tests
             Phone.Data("<contact id=\"1\" fileAs=\"Nowak, Anna\"><property name=\"MobileTelephoneNumber\">+48 601 234 567</property></contact>");
             MyContactCollection list = Phone.Run(delegate ()
             {
-                OutlookSession outlook = new OutlookSession();
-                program.GetField("outlook").SetValue(null, outlook);
-                SysMessFolders.Init(outlook.SmsAccount);
-                MyContactCollection l = new MyContactCollection();
-                l.LoadFromSystem(new ProgressBar(), new Label());
+                MyContactCollection l = Phone.Session();
                 l.NotifiactionON();
                 Assert.True(Mapi.SendSMSMR(new[] { "+48601234567", "Nowak, Anna" }, 1, "", "See you at 7", false));
                 return l;

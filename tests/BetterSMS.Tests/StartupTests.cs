@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using BetterSMS;
 using BetterSMS.MainScreen;
@@ -14,8 +13,6 @@ namespace BetterSMS.Tests
     /// </summary>
     public class StartupTests
     {
-        static readonly Type program = typeof(GlobalOptions).Assembly.GetType("BetterSMS.Program");
-
         const string Data =
             "<contact id='1' fileAs='Nowak, Anna'><property name='MobileTelephoneNumber'>+48601000001</property></contact>" +
             "<contact id='2' fileAs='Kowalski, Piotr'><property name='MobileTelephoneNumber'>+48602000002</property></contact>" +
@@ -53,21 +50,13 @@ namespace BetterSMS.Tests
 
         static Func<bool> Start()
         {
-            MethodInfo main = program.GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+            MethodInfo main = Phone.Program.GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
             return Phone.Post(delegate () { main.Invoke(null, null); });
         }
 
         static Form WaitForForm(string typeName)
         {
-            Form form = null;
-            for (int i = 0; i < 300 && form == null; i++)
-            {
-                form = Phone.Open(typeName);
-                if (form == null)
-                    Thread.Sleep(50);
-            }
-            Assert.True(form != null, typeName + " is not shown");
-            return form;
+            return Phone.Window(typeName, 15000);
         }
 
         /// <summary>
@@ -82,11 +71,6 @@ namespace BetterSMS.Tests
         {
             Form main = WaitForForm("MainContactForm");
             Phone.Run(delegate () { main.Close(); });
-        }
-
-        static LocalString Lang
-        {
-            get { return (LocalString)program.GetField("lang").GetValue(null); }
         }
 
         [Fact]
@@ -174,7 +158,7 @@ namespace BetterSMS.Tests
             Func<bool> finished = Start();
 
             Form about = WaitForForm("AboutForm");
-            Assert.Contains(Lang.upgradeNeed, Phone.Run(delegate () { return about.Controls[2].Text; }));
+            Assert.Contains(Phone.Lang.upgradeNeed, Phone.Run(delegate () { return about.Controls[2].Text; }));
             SoftKey(about, 0);
             Assert.True(Phone.WaitFor(finished));
             Assert.Null(Phone.Open("MainContactForm"));
