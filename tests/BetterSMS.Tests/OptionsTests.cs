@@ -16,6 +16,7 @@ namespace BetterSMS.Tests
     /// The options dialog the main and conversation screens open (Tools > Options), and what its
     /// settings do: start at boot, language, auto-rotation.
     /// </summary>
+    [Collection("Phone")]
     public class OptionsTests
     {
         const string GSensorKey = @"HKEY_LOCAL_MACHINE\Software\HTC\HTCSensor\GSensor";
@@ -112,7 +113,7 @@ namespace BetterSMS.Tests
         public void StartAtBootPutsAShortcutToTheProgramInThePhonesStartupFolder()
         {
             Settings();
-            string link = Path.Combine(OptionsMain.GetFolderPath(Environment.SpecialFolder.Startup), "SMS at Hand.lnk");
+            string link = Path.Combine(OptionsMain.GetFolderPath(Environment.SpecialFolder.Startup), Phone.Program.GetField("APP_TITLE").GetValue(null) + ".lnk");
             bool shown = false;
 
             Options(control => ((CheckBox)control("checkBoxAutostart")).Checked = true);

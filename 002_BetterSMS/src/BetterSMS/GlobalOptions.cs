@@ -4,7 +4,7 @@ using System.Reflection;
 namespace BetterSMS
 {
     /// <summary>
-    /// The program's settings. Each MyRegistryKey is one value under HKCU\Software\SMS at Hand;
+    /// BetterSMS's settings. Each MyRegistryKey is one value under HKCU\Software\ + Program.APP_TITLE;
     /// the type of its default decides which cast reads it (bool, int or string).
     /// </summary>
     public static class GlobalOptions
