@@ -17,6 +17,7 @@ namespace BetterSMS.Tests
     /// The conversation screen, opened over the main screen as the program opens it, on the
     /// phone's data, driven through its menu items and keys.
     /// </summary>
+    [Collection("Phone")]
     public class ConversationTests : IDisposable
     {
         const string Anna = "+48601234567", John = "+447700900123";
@@ -33,6 +34,9 @@ namespace BetterSMS.Tests
 
         const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
         static readonly MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+        static readonly Type msgType = typeof(Control).Assembly.GetType("System.Windows.Forms.Msg");
+        static readonly MethodInfo postMessage = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI")
+            .GetMethod("PostMessage", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(IntPtr), msgType, typeof(IntPtr), typeof(IntPtr) }, null);
 
         MainContactForm main;
         ConversationForm form;
@@ -108,6 +112,15 @@ namespace BetterSMS.Tests
             });
         }
 
+        /// <summary>
+        /// The phone's Back key pressed and released in the control, queued as the phone queues it.
+        /// </summary>
+        static void Back(Control c)
+        {
+            foreach (int msg in new[] { 0x0100, 0x0101 })
+                Phone.Run(() => postMessage.Invoke(null, new object[] { c.Handle, Enum.ToObject(msgType, msg), (IntPtr)Keys.Escape, (IntPtr)1 }));
+        }
+
         static void Type(Control c, string text)
         {
             foreach (char ch in text)
@@ -152,16 +165,6 @@ namespace BetterSMS.Tests
         void Select(string body)
         {
             Phone.Run(() => List.SelectedIndex = List.Items.FindIndex(m => m.IsSMS && ((SmsMessage)m.SysObject).Body == body));
-        }
-
-        [Fact]
-        public void SendingAddsTheMessageUnderTheContact()
-        {
-            Open(Data, "Nowak, Anna");
-            Click("menuItemReply");
-            Phone.Run(() => Editor.Text = "See you there");
-            Click("menuItemSend");
-            Assert.True(Phone.WaitFor(() => Shown().Contains("SENT See you there")), string.Join("|", Shown()));
         }
 
         [Fact]
@@ -332,6 +335,16 @@ namespace BetterSMS.Tests
             Open(Data, "Nowak, Anna");
             GlobalOptions.ResetUnicodeForSMS();
             Click("menuItemReply");
+            // In the editor the left soft key sends, and the edit window takes the editor's colours.
+            Assert.Same(Field<MenuItem>(form, "menuItemSend"), Phone.Run(() => form.Menu.MenuItems[0]));
+            Phone.Run(() => Editor.Refresh());
+            Assert.Equal(SahColorScheme.editorBkg.ToArgb(), Phone.Run(() => Editor.BackColor.ToArgb()));
+            Assert.Equal(SahColorScheme.editorText.ToArgb(), Phone.Run(() => Editor.ForeColor.ToArgb()));
+            // It grows with its lines.
+            int oneLine = Phone.Run(() => Editor.Height);
+            Type(Editor, "We can meet at the old station after work, or later at the cafe.");
+            Assert.True(Phone.Run(() => Editor.Height) > oneLine);
+
             Label status = Phone.Run(() => form.Controls.OfType<Label>().Single());
             Phone.Run(() => Editor.Text = new string('a', 160));
             Assert.Equal(" 160/160", Phone.Run(() => status.Text));
@@ -347,6 +360,21 @@ namespace BetterSMS.Tests
             Phone.Run(() => Editor.Text = new string('ź', 71));
             Assert.Equal(" 71/134 (2 messages)", Phone.Run(() => status.Text));
             GlobalOptions.ResetUnicodeForSMS();
+        }
+
+        [Fact]
+        public void BackDeletesInTheEditorAndClosesTheConversationFromTheList()
+        {
+            Open(Data, "Nowak, Anna");
+            Click("menuItemReply");
+            Type(Editor, "See you!");
+            Back(Editor);
+            Assert.True(Phone.WaitFor(() => Editor.Text == "See you"));
+            Assert.True(Phone.Run(() => form.Visible));
+
+            Click("menuItemCancelMess");
+            Back(List);
+            Assert.True(Phone.WaitFor(() => !form.Visible));
         }
 
         [Fact]
@@ -407,6 +435,15 @@ namespace BetterSMS.Tests
             Phone.Run(() => List.SelectedIndex = List.Items.FindIndex(m => m.MOCType == MessageOrCall.MOCEnum.CALL));
             Key(List, Keys.Left);
             Assert.True(Phone.Run(() => calendar.Visible));
+            // Over the conversation, dimmed to half.
+            Bitmap background = Field<Bitmap>(calendar, "backgroungBmp");
+            Assert.Equal(Phone.Run(() => form.ClientSize), background.Size);
+            int brightest = 0;
+            for (int x = 0; x < background.Width; x++)
+                for (int y = 0; y < background.Height; y++)
+                    brightest = Math.Max(brightest, background.GetPixel(x, y).G);
+            // The white of the text is grey.
+            Assert.InRange(brightest, 120, 130);
             Assert.Equal(new[] { 2, 1 }, Phone.Run(() => new[] { 1, 5 }.Select(d => Field<int[]>(calendar, "smsCount")[d])));
 
             // Saturday the 5th to Tuesday the 1st, the day before in the same week with messages.

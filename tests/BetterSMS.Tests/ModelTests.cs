@@ -17,6 +17,7 @@ namespace BetterSMS.Tests
     /// The conversation list the program builds from the phone (MyContactCollection and the model
     /// under it), on device data each test writes.
     /// </summary>
+    [Collection("Phone")]
     public class ModelTests
     {
         const string Anna = "<contact id=\"1\" fileAs=\"Nowak, Anna\"><property name=\"MobileTelephoneNumber\">+48 601 234 567</property></contact>";
@@ -218,7 +219,7 @@ namespace BetterSMS.Tests
         public void EachSortOrderOrdersAsItsComparer()
         {
             // Adams: 1 message, newer than Brown's 3; Davis: 2, the newest; Clark: an unread one.
-            GlobalOptions.contactsSortOrder.Value = (int)SortContactsType.BY_ALPHA;
+            Phone.Run(() => GlobalOptions.contactsSortOrder.Value = (int)SortContactsType.BY_ALPHA);
             MyContactCollection list = Load(
                 "<contact id=\"1\" fileAs=\"Adams\"><property name=\"MobileTelephoneNumber\">111111111</property></contact>",
                 "<contact id=\"2\" fileAs=\"Brown\"><property name=\"MobileTelephoneNumber\">222222222</property></contact>",

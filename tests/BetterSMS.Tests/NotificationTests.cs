@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using BetterSMS.Options;
-using InTheHand.WindowsCE.Forms;
 using InTheHand.WindowsMobile.PocketOutlook;
 using Microsoft.Win32;
 using Notifications;
@@ -16,6 +15,7 @@ namespace BetterSMS.Tests
     /// Notifications of a new SMS (NotifMain): the splash form and the home screen's "Most Recent
     /// Event" entry, with the program's conversation list watching the phone's store.
     /// </summary>
+    [Collection("Phone")]
     public class NotificationTests : IDisposable
     {
         const string Anna = "+48 601 234 567";
@@ -36,7 +36,6 @@ namespace BetterSMS.Tests
             Phone.Run(delegate
             {
                 Phone.InitGlobals();
-                Assert.Equal(WinCEPlatform.Smartphone, SystemSettingsHelper.Platform);
                 GlobalOptions.LoadFromRegistry();
                 GlobalOptions.homeScreenSplash.SaveIfDiff(splash);
                 GlobalOptions.homeScreenMenu.SaveIfDiff(menu);

@@ -7,6 +7,8 @@ using System.Windows.Forms;
 using InTheHand.WindowsMobile.PocketOutlook;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BetterSMS.Tests
 {
     /// <summary>
@@ -78,6 +80,23 @@ namespace BetterSMS.Tests
             thread.Start();
             ready.WaitOne();
             ui = control;
+        }
+
+        /// <summary>
+        /// Starts the program's own Main on the UI thread; the check tells when it has ended.
+        /// </summary>
+        public static Func<bool> Start()
+        {
+            MethodInfo main = Program.GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
+            return Post(delegate () { main.Invoke(null, null); });
+        }
+
+        /// <summary>
+        /// Presses a soft key of the form's menu, as the user does.
+        /// </summary>
+        public static void SoftKey(Form form, int index)
+        {
+            Run(delegate () { form.Menu.MenuItems[index].PerformClick(); });
         }
 
         /// <summary>
@@ -186,5 +205,32 @@ namespace BetterSMS.Tests
             Directory.CreateDirectory(incoming);
             File.WriteAllText(Path.Combine(incoming, DateTime.Now.Ticks + ".txt"), number + "\n" + body);
         }
+    }
+
+    /// <summary>
+    /// The run's first start of the program, before any test, as a user makes it: language and
+    /// background, then the licence, accepted; About; then the main screen, closed. Every test
+    /// begins behind the licence and the evaluation that begins here.
+    /// </summary>
+    public class FirstStart
+    {
+        public FirstStart()
+        {
+            Phone.Data("");
+            Func<bool> finished = Phone.Start();
+            Form picker = Phone.Window("LangSelectSmForm", 15000);
+            Phone.SoftKey(picker, 0); // 1 English
+            Phone.SoftKey(picker, 0); // 1 Black background
+            Phone.SoftKey(Phone.Window("LicenseForm"), 0); // Accept
+            Phone.SoftKey(Phone.Window("AboutForm"), 0);
+            Form main = Phone.Window("MainContactForm", 15000);
+            Phone.Run(main.Close);
+            Assert.True(Phone.WaitFor(finished), "the first start did not end");
+        }
+    }
+
+    [CollectionDefinition("Phone")]
+    public class PhoneCollection : ICollectionFixture<FirstStart>
+    {
     }
 }

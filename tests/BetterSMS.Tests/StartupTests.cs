@@ -11,6 +11,7 @@ namespace BetterSMS.Tests
     /// <summary>
     /// The program's start, run through its own Main on the phone's UI thread.
     /// </summary>
+    [Collection("Phone")]
     public class StartupTests
     {
         const string Data =
@@ -24,17 +25,15 @@ namespace BetterSMS.Tests
             "<from address='+48500100200' name='' /><body>Who is it?</body></sms>";
 
         /// <summary>
-        /// A later run: language and background chosen, the running version's licence accepted
-        /// (stamped as LicenseForm stamps it) and the evaluation not begun.
+        /// A later run: language and background chosen, and the licence accepted at the run's
+        /// first start (Phone).
         /// </summary>
         static void LaterRun()
         {
             Phone.Data(Data);
             Save(GlobalOptions.language, "EN");
             Save(GlobalOptions.colorScheme, "default_black");
-            Save(GlobalOptions.trialStart, "");
             Save(GlobalOptions.contactsSortOrder, 2);
-            StampLicence(Utils.AppVersion(3));
         }
 
         static void Save(MyRegistryKey key, object value)
@@ -43,28 +42,9 @@ namespace BetterSMS.Tests
             key.Save();
         }
 
-        static void StampLicence(string version)
-        {
-            new MyRegistryKey("Version", version, false).Save();
-        }
-
-        static Func<bool> Start()
-        {
-            MethodInfo main = Phone.Program.GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
-            return Phone.Post(delegate () { main.Invoke(null, null); });
-        }
-
         static Form WaitForForm(string typeName)
         {
             return Phone.Window(typeName, 15000);
-        }
-
-        /// <summary>
-        /// Presses a soft key of the form's menu, as the user does.
-        /// </summary>
-        static void SoftKey(Form form, int index)
-        {
-            Phone.Run(delegate () { form.Menu.MenuItems[index].PerformClick(); });
         }
 
         static void CloseMain()
@@ -73,13 +53,28 @@ namespace BetterSMS.Tests
             Phone.Run(delegate () { main.Close(); });
         }
 
+        /// <summary>
+        /// The evaluation line of the About window the program shows at its start.
+        /// </summary>
+        static string TrialLine()
+        {
+            return Phone.Run(delegate ()
+            {
+                using (AboutForm about = new AboutForm())
+                    return about.Controls[2].Text;
+            });
+        }
+
         [Fact]
         public void StartReachesTheMainScreenListingTheConversations()
         {
             LaterRun();
-            Func<bool> finished = Start();
+            Func<bool> finished = Phone.Start();
 
-            SoftKey(WaitForForm("AboutForm"), 0);
+            // The evaluation began with the run's first start.
+            Form about = WaitForForm("AboutForm");
+            Assert.Equal(string.Format("Trial version: {0} day(s) left", Trial.TRIAL_DAYS), Phone.Run(() => about.Controls[2].Text));
+            Phone.SoftKey(about, 0);
             MainContactForm main = (MainContactForm)WaitForForm("MainContactForm");
             string[] names = Phone.Run(delegate ()
             {
@@ -95,41 +90,29 @@ namespace BetterSMS.Tests
         }
 
         [Fact]
-        public void FirstRunAsksLanguageAndBackgroundAndDecliningTheLicenceEnds()
+        public void FirstRunAsksLanguageAndBackgroundAndTheLicenceStaysUntilAccepted()
         {
             LaterRun();
             Save(GlobalOptions.language, "");
-            StampLicence("");
-            Func<bool> finished = Start();
+            Save(new MyRegistryKey("Version", "", false), "1.1.1"); // accepted for another version
+            Func<bool> finished = Phone.Start();
 
             Form picker = WaitForForm("LangSelectSmForm");
-            SoftKey(picker, 0); // 1 English
-            SoftKey(picker, 0); // 1 Black background
+            Phone.SoftKey(picker, 0); // 1 English
+            Phone.SoftKey(picker, 0); // 1 Black background
             Assert.Equal("EN", new MyRegistryKey("Language", "", false).LoadAndGet());
             Assert.Equal("default_black", new MyRegistryKey("ColorScheme", "", false).LoadAndGet());
 
-            SoftKey(WaitForForm("LicenseForm"), 1); // Decline
+            Phone.SoftKey(WaitForForm("LicenseForm"), 1); // Decline
             Assert.True(Phone.WaitFor(finished));
             Assert.Null(Phone.Open("AboutForm"));
             Assert.Null(Phone.Open("MainContactForm"));
-        }
 
-        [Fact]
-        public void LicenceIsShownUntilAcceptedAndAgainAfterAVersionChange()
-        {
-            LaterRun();
-            StampLicence("1.1.1"); // accepted for another version
-            Func<bool> finished = Start();
-            SoftKey(WaitForForm("LicenseForm"), 0); // Accept
-            SoftKey(WaitForForm("AboutForm"), 0);
-            CloseMain();
-            Assert.True(Phone.WaitFor(finished));
+            // Declined, it is shown again; Accept stamps the running version.
+            finished = Phone.Start();
+            Phone.SoftKey(WaitForForm("LicenseForm"), 0);
             Assert.Equal(Utils.AppVersion(3), new MyRegistryKey("Version", "", false).LoadAndGet());
-
-            finished = Start();
-            Form first = WaitForForm("AboutForm");
-            Assert.Null(Phone.Open("LicenseForm"));
-            SoftKey(first, 0);
+            Phone.SoftKey(WaitForForm("AboutForm"), 0);
             CloseMain();
             Assert.True(Phone.WaitFor(finished));
         }
@@ -137,7 +120,7 @@ namespace BetterSMS.Tests
         [Fact]
         public void ChosenLanguageLoadsItsFileAndAMissingFileFallsBackToEnglish()
         {
-            Save(GlobalOptions.language, "PL");
+            Phone.Run(() => Save(GlobalOptions.language, "PL"));
             Assert.Equal("Anuluj", Phone.Run(delegate () { return LocalString.Load(); }).cancel);
 
             GlobalOptions.language.Value = "XX";
@@ -154,14 +137,44 @@ namespace BetterSMS.Tests
         public void TrialOverEndsTheProgramAfterAbout()
         {
             LaterRun();
-            Save(GlobalOptions.trialStart, DateTime.Today.AddDays(-Trial.TRIAL_DAYS).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
-            Func<bool> finished = Start();
+            string firstRun = Phone.Run(() => GlobalOptions.trialStart.LoadAndGet());
+            try
+            {
+                Save(GlobalOptions.trialStart, FirstRun(-Trial.TRIAL_DAYS));
+                Func<bool> finished = Phone.Start();
 
-            Form about = WaitForForm("AboutForm");
-            Assert.Contains(Phone.Lang.upgradeNeed, Phone.Run(delegate () { return about.Controls[2].Text; }));
-            SoftKey(about, 0);
-            Assert.True(Phone.WaitFor(finished));
-            Assert.Null(Phone.Open("MainContactForm"));
+                Form about = WaitForForm("AboutForm");
+                Assert.Equal(Phone.Lang.upgradeNeed, Phone.Run(() => about.Controls[2].Text));
+                Phone.SoftKey(about, 0);
+                Assert.True(Phone.WaitFor(finished));
+                Assert.Null(Phone.Open("MainContactForm"));
+            }
+            finally
+            {
+                Save(GlobalOptions.trialStart, firstRun);
+            }
+        }
+
+        [Fact]
+        public void TrialCountsItsLastDayAndLeavesNoneForAnUnreadableFirstRun()
+        {
+            string firstRun = Phone.Run(() => GlobalOptions.trialStart.LoadAndGet());
+            try
+            {
+                Save(GlobalOptions.trialStart, FirstRun(1 - Trial.TRIAL_DAYS));
+                Assert.Equal("Trial version: 1 day(s) left", TrialLine());
+                Save(GlobalOptions.trialStart, "13/12/2026");
+                Assert.Equal(Phone.Lang.upgradeNeed, TrialLine());
+            }
+            finally
+            {
+                Save(GlobalOptions.trialStart, firstRun);
+            }
+        }
+
+        static string FirstRun(int days)
+        {
+            return DateTime.Today.AddDays(days).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
     }
 
