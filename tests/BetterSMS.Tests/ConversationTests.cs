@@ -436,5 +436,28 @@ namespace BetterSMS.Tests
             Assert.Equal("22 654 32 10", form.myContact.DefaultPhoneNumber);
             Assert.True(Phone.WaitFor(() => Shown().Contains("SENT Hi")));
         }
+
+        [Fact]
+        public void TextMessageToANumberLinkIsWrittenInFrontWithTheKeyboard()
+        {
+            Open(Data + FromAnna("Call me at 505 111 999"), "Nowak, Anna");
+            // The newest message, then its link.
+            Key(List, Keys.Up);
+            Key(List, Keys.Up);
+            Func<bool> done = Phone.Post(() => Key(List, Keys.Return));
+            Form verify = Phone.Window("VerifyNumber");
+            Phone.Run(() => Field<MenuItem>(verify, "menuItemSendSMS").PerformClick());
+            Assert.True(Phone.WaitFor(done));
+
+            Form compose = Phone.Window("StandInForm");
+            Assert.True(Phone.WaitFor(() => compose.ContainsFocus && !form.ContainsFocus));
+            Assert.Equal("505 111 999", Phone.Run(() => compose.Controls.OfType<TextBox>().Single(t => !t.Multiline).Text));
+
+            // Back closes it, and the conversation it covered is active again.
+            bool activated = false;
+            form.Activated += delegate { activated = true; };
+            Key(Phone.Run(() => compose.ActiveControl), Keys.Escape);
+            Assert.True(Phone.WaitFor(() => activated && form.ContainsFocus));
+        }
     }
 }
