@@ -62,9 +62,9 @@ namespace Device
         static Timer incomingTimer;
 
         /// <summary>
-        /// Raised on the UI thread when a contact is created or updated.
+        /// Raised on the UI thread when a contact is created, updated or deleted.
         /// </summary>
-        public static event PimItemEventHandler ContactAdded, ContactChanged;
+        public static event PimItemEventHandler ContactAdded, ContactChanged, ContactDeleted;
 
         public static List<ContactData> Contacts
         {
@@ -296,6 +296,13 @@ namespace Device
             c.Properties = new Dictionary<ContactProperty, string>(properties);
             Save();
             RaiseContact(ContactChanged, c);
+        }
+
+        public static void DeleteContact(ContactData c)
+        {
+            contacts.Remove(c);
+            Save();
+            RaiseContact(ContactDeleted, c);
         }
 
         static void RaiseContact(PimItemEventHandler handler, ContactData c)

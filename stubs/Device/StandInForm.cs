@@ -40,6 +40,16 @@ namespace Device
         }
 
         /// <summary>
+        /// A soft key: an entry of the menu bar.
+        /// </summary>
+        public void SoftKey(string text, MethodInvoker click)
+        {
+            if (Menu == null)
+                Menu = new MainMenu();
+            Menu.MenuItems.Add(text, delegate { click(); });
+        }
+
+        /// <summary>
         /// A window showing text, closed by Enter or Escape.
         /// </summary>
         public static StandInForm TextWindow(string title, string text)

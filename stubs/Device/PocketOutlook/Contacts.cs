@@ -1,9 +1,10 @@
-// Stands in for Pocket Outlook's contacts (POOM): contact items, their properties, the contacts
-// folder and its change events, over the stand-in's device data.
+// Stands in for Pocket Outlook's contacts (POOM): contact items, their properties, the contact
+// card that edits and deletes them, the contacts folder and its change events, over the
+// stand-in's device data.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Text;
+using System.Windows.Forms;
 using Device;
 
 namespace InTheHand.WindowsMobile.PocketOutlook
@@ -65,15 +66,53 @@ namespace InTheHand.WindowsMobile.PocketOutlook
         }
 
         /// <summary>
-        /// Shows the contact card.
+        /// Shows the contact card: the name and the phone and e-mail fields can be edited. Done (or
+        /// Enter) saves them and raises ItemChanged, Delete removes the contact and raises
+        /// ItemDeleted, Escape leaves the contact as it was.
         /// </summary>
         public void ShowDialog()
         {
-            StringBuilder text = new StringBuilder();
-            foreach (KeyValuePair<ContactProperty, string> p in properties.values)
-                text.Append(p.Key + ": " + p.Value + "\r\n");
-            using (StandInForm form = StandInForm.TextWindow(FileAs, text.ToString()))
-                form.ShowDialog();
+            StandInForm form = new StandInForm(FileAs);
+            FlowLayoutPanel fields = form.Add(new FlowLayoutPanel(), DockStyle.Fill);
+            fields.FlowDirection = FlowDirection.TopDown;
+            fields.WrapContents = false;
+            fields.AutoScroll = true;
+            TextBox name = Field(fields, "FileAs", FileAs);
+            Dictionary<ContactProperty, TextBox> boxes = new Dictionary<ContactProperty, TextBox>();
+            foreach (ContactProperty p in Enum.GetValues(typeof(ContactProperty)))
+                if (p != ContactProperty.WorkTelephoneNumber)
+                    boxes[p] = Field(fields, p.ToString(), (string)properties[p]);
+            form.Accept = delegate
+            {
+                data.FileAs = name.Text;
+                foreach (KeyValuePair<ContactProperty, TextBox> b in boxes)
+                    properties[b.Key] = b.Value.Text;
+                Update();
+                form.Close();
+            };
+            form.SoftKey("Done", form.Accept);
+            form.SoftKey("Delete", delegate
+            {
+                DeviceData.DeleteContact(data);
+                form.Close();
+            });
+            form.Show();
+        }
+
+        /// <summary>
+        /// A field of the card: its name above a box holding its value.
+        /// </summary>
+        static TextBox Field(Control card, string name, string value)
+        {
+            Label label = new Label();
+            label.Text = name;
+            label.AutoSize = true;
+            card.Controls.Add(label);
+            TextBox box = new TextBox();
+            box.Width = 200;
+            box.Text = value;
+            card.Controls.Add(box);
+            return box;
         }
 
         internal static bool IsPhone(ContactProperty property)
@@ -188,9 +227,6 @@ namespace InTheHand.WindowsMobile.PocketOutlook
     {
         public event PimItemEventHandler ItemAdded;
         public event PimItemEventHandler ItemChanged;
-        /// <summary>
-        /// Never raised: the stand-in's contacts are not deleted.
-        /// </summary>
         public event PimItemEventHandler ItemDeleted;
 
         internal ContactCollection(ContactFolder folder)
@@ -204,6 +240,11 @@ namespace InTheHand.WindowsMobile.PocketOutlook
             {
                 if (folder.Notification != 0 && ItemChanged != null)
                     ItemChanged(this, e);
+            };
+            DeviceData.ContactDeleted += delegate(object sender, PimItemEventArgs e)
+            {
+                if (folder.Notification != 0 && ItemDeleted != null)
+                    ItemDeleted(this, e);
             };
         }
     }
