@@ -1,7 +1,7 @@
 // Stands in for the phone's own full-screen windows (contact card, message view, compose form,
-// contact chooser): a plain window where Enter runs Accept and Escape closes it. As the phone's
-// window manager does, it comes in front of the program's windows with the keyboard, and the
-// program's window it covered is deactivated, and activated again when it closes.
+// contact chooser, dialer): a plain window where Enter runs Accept and Escape closes it. As the
+// phone's window manager does, it comes in front of the program's windows with the keyboard, and
+// the program's window it covered is deactivated, and activated again when it closes.
 using System;
 using System.Drawing;
 using System.Reflection;

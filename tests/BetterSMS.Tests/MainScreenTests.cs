@@ -10,7 +10,7 @@ namespace BetterSMS.Tests
 {
     /// <summary>
     /// The main screen on the phone's data, with the phone's windows its menu opens: the contact
-    /// card of Edit.
+    /// card of Edit and the dialer of Call.
     /// </summary>
     public class MainScreenTests : IDisposable
     {
@@ -111,6 +111,22 @@ namespace BetterSMS.Tests
             SoftKey(Open("Nowak, Anna", "menuEditContact"), "Delete");
             Notice();
             Assert.True(Phone.WaitFor(() => Names().SequenceEqual(new[] { "+447700900123", "+48601234567" })), string.Join("|", Names()));
+        }
+
+        [Fact]
+        public void CallShowsInTheHistoryOnceTheDialerCloses()
+        {
+            Start(Data + "<sms id='3' folder='Inbox' received='2026-12-03T08:15:00' lastModified='2026-12-03T08:15:00' read='true'>"
+                + "<from address='+48500100200' name='' /><body>Parcel</body></sms>");
+            MethodInfo sentence = typeof(MainContactListBox).GetMethod("HistorySentence", Members);
+            Func<string> history = () => Phone.Run(() => (string)sentence.Invoke(null, new object[] { main.myContacts.Single(c => c.Name == "+48500100200") }));
+            string failed = (string)typeof(LocalString).GetField("youCouldntConn").GetValue(Phone.Lang);
+            Assert.DoesNotContain(failed, history());
+
+            Form dialer = Open("+48500100200", "menuItemLM");
+            Assert.Equal("Calling +48500100200", Phone.Run(() => dialer.Controls[0].Text));
+            SoftKey(dialer, "End");
+            Assert.True(Phone.WaitFor(() => history().Contains(failed)), history());
         }
     }
 }

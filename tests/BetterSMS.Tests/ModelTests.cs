@@ -201,6 +201,8 @@ namespace BetterSMS.Tests
                 Assert.True(list.AddCallDetails());
                 Assert.False(list.AddCallDetails());
             });
+            Form dialer = Phone.Window("StandInForm");
+            Phone.Run(() => dialer.Close());
             Assert.Equal(6, Items(Entry(list, "Nowak, Anna"), MessageOrCall.MOCEnum.CALL).Count);
         }
 

@@ -1,7 +1,8 @@
-// Stands in for the phone's telephony: placing a call and the call log, kept in the stand-in's
-// device data.
+// Stands in for the phone's telephony: placing a call, with the dialer's window, and the call log,
+// kept in the stand-in's device data.
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
 using Device;
 
 namespace InTheHand.WindowsMobile.Telephony
@@ -10,7 +11,7 @@ namespace InTheHand.WindowsMobile.Telephony
     {
         /// <summary>
         /// Places a call: records it in the call log as an outgoing call, named after the
-        /// matching contact.
+        /// matching contact, and shows the dialer until End or Back.
         /// </summary>
         public void Talk(string number)
         {
@@ -18,6 +19,10 @@ namespace InTheHand.WindowsMobile.Telephony
             DateTime now = DateTime.Now;
             DeviceData.Calls.Add(new CallDetails(CallType.Outgoing, CallerIDType.Available, c == null ? null : c.FileAs, number, now, now));
             DeviceData.Save();
+            StandInForm dialer = new StandInForm("Phone");
+            dialer.Add(new Label(), DockStyle.Fill).Text = "Calling " + (c == null ? number : c.FileAs);
+            dialer.SoftKey("End", dialer.Close);
+            dialer.Show();
         }
     }
 
