@@ -83,12 +83,12 @@ namespace Imaging
 
         public void GetSize(out Size size)
         {
-            size = new Size(width, height);
+            throw new NotImplementedException();
         }
 
         public void GetPixelFormatID(out PixelFormatID pixelFormat)
         {
-            pixelFormat = PixelFormatID.PixelFormat32bppARGB;
+            throw new NotImplementedException();
         }
 
         /// <summary>

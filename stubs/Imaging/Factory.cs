@@ -43,8 +43,7 @@ namespace Imaging
 
         public void CreateImageFromFile(string filename, out IImage image)
         {
-            using (Bitmap bmp = new Bitmap(filename))
-                image = FromBitmap(bmp);
+            throw new NotImplementedException();
         }
 
         /// <summary>
@@ -58,7 +57,7 @@ namespace Imaging
 
         public void CreateNewBitmap(uint width, uint height, PixelFormatID pixelFormat, out IBitmapImage bitmap)
         {
-            bitmap = new BitmapImage((int)width, (int)height);
+            throw new NotImplementedException();
         }
 
         /// <summary>

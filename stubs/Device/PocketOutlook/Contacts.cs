@@ -219,7 +219,6 @@ namespace InTheHand.WindowsMobile.PocketOutlook
     [Flags]
     public enum PimFolderNotification
     {
-        Local = 1,
         NewAndChanged = 2
     }
 

@@ -13,8 +13,7 @@ namespace InTheHand.WindowsMobile.Status
     public enum SystemProperty
     {
         MessagingSmsUnread,
-        PhoneWaitingMessages,
-        SmsUnreadCount
+        PhoneWaitingMessages
     }
 
     public delegate void ChangeEventHandler(object sender, ChangeEventArgs args);
