@@ -12,6 +12,7 @@ namespace BetterSMS.Tests
     /// The main screen on the phone's data, with the phone's windows its menu opens: the contact
     /// card of Edit and the dialer of Call.
     /// </summary>
+    [Collection("Phone")]
     public class MainScreenTests : IDisposable
     {
         const string Data = @"
