@@ -4,7 +4,6 @@
 // the program's window it covered is deactivated, and activated again when it closes.
 using System;
 using System.Drawing;
-using System.Reflection;
 using System.Windows.Forms;
 
 namespace Device
@@ -15,7 +14,6 @@ namespace Device
     internal class StandInForm : Form
     {
         const int WM_ACTIVATE = 0x0006, WA_INACTIVE = 0, WA_ACTIVE = 1;
-        static readonly MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
 
         public MethodInvoker Accept;
 
@@ -108,7 +106,7 @@ namespace Device
         /// </summary>
         static void SendActivate(Form form, int state)
         {
-            wndProc.Invoke(form, new object[] { Message.Create(form.Handle, WM_ACTIVATE, (IntPtr)state, IntPtr.Zero) });
+            Native.Windows.controlWndProc.Invoke(form, new object[] { Message.Create(form.Handle, WM_ACTIVATE, (IntPtr)state, IntPtr.Zero) });
         }
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)

@@ -137,8 +137,7 @@ namespace BetterSMS.Tests
         public void TrialOverEndsTheProgramAfterAbout()
         {
             LaterRun();
-            string firstRun = Phone.Run(() => GlobalOptions.trialStart.LoadAndGet());
-            try
+            WithFirstRun(delegate
             {
                 Save(GlobalOptions.trialStart, FirstRun(-Trial.TRIAL_DAYS));
                 Func<bool> finished = Phone.Start();
@@ -148,23 +147,31 @@ namespace BetterSMS.Tests
                 Phone.SoftKey(about, 0);
                 Assert.True(Phone.WaitFor(finished));
                 Assert.Null(Phone.Open("MainContactForm"));
-            }
-            finally
-            {
-                Save(GlobalOptions.trialStart, firstRun);
-            }
+            });
         }
 
         [Fact]
         public void TrialCountsItsLastDayAndLeavesNoneForAnUnreadableFirstRun()
         {
-            string firstRun = Phone.Run(() => GlobalOptions.trialStart.LoadAndGet());
-            try
+            WithFirstRun(delegate
             {
                 Save(GlobalOptions.trialStart, FirstRun(1 - Trial.TRIAL_DAYS));
                 Assert.Equal("Trial version: 1 day(s) left", TrialLine());
                 Save(GlobalOptions.trialStart, "13/12/2026");
                 Assert.Equal(Phone.Lang.upgradeNeed, TrialLine());
+            });
+        }
+
+        /// <summary>
+        /// Runs a test that stamps another first run, then puts back the one the run's first start
+        /// stamped.
+        /// </summary>
+        static void WithFirstRun(Action test)
+        {
+            string firstRun = Phone.Run(() => GlobalOptions.trialStart.LoadAndGet());
+            try
+            {
+                test();
             }
             finally
             {

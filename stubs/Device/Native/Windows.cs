@@ -83,7 +83,7 @@ namespace Device.Native
         /// </summary>
         static readonly List<Routed> routing = new List<Routed>();
 
-        static readonly MethodInfo controlWndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
+        internal static readonly MethodInfo controlWndProc = typeof(Control).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic);
 
         static bool backKeyRouted;
 
