@@ -861,8 +861,8 @@ namespace BetterSMS
 			// If the contact cannot be loaded, for example because contactItemId does not point to
 			// a contact, false is returned and no dialog is shown.
 			try { chooseContact.SelectedContact = new Contact(myContact.contactItemId); }
-			catch { return false; }
-			if (chooseContact.SelectedContact == null) return false;
+			catch { chooseContact.Dispose(); return false; }
+			if (chooseContact.SelectedContact == null) { chooseContact.Dispose(); return false; }
 
 			chooseContact.Title = title;
 			DialogResult result = chooseContact.ShowDialog();
@@ -941,6 +941,7 @@ namespace BetterSMS
 				// The bar height is 1.1 times the text height. For example, 20 px of text gives a
 				// 22 px bar.
 				infoBarHeight = (int)(g.MeasureString(this.Text, infoBarCtrl.Font).Height * 1.1);
+				g.Dispose();
 
 				infoBarCtrl.Bounds = new Rectangle(0, (rect.Height - infoBarHeight), rect.Width, infoBarHeight);
 				rect.Height -= infoBarHeight;
@@ -1088,7 +1089,7 @@ namespace BetterSMS
 				Close();
 			}
 
-			base.OnBackKeyPress(sender, e);
+			base.OnBackKeyPressUp(sender, e);
 		}
 
 		protected override int OnCTLCOLOREDIT(IntPtr hWnd, uint msg, uint wparam, int lparam)
@@ -1126,7 +1127,7 @@ namespace BetterSMS
 			int heightMul = Program.isHiDpi ? 2 : 1;
 
 			if (newSmsEditorVisible)
-				e.Graphics.FillRectangle(new SolidBrush(Color.Black), 0, newSmsEditor.Bounds.Y - heightMul, newSmsEditor.Bounds.Width, heightMul);
+				e.Graphics.FillRectangle(Brushes.Black, 0, newSmsEditor.Bounds.Y - heightMul, newSmsEditor.Bounds.Width, heightMul);
 
 			base.OnPaint(e);
 		}

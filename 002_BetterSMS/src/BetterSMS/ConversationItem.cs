@@ -638,7 +638,7 @@ namespace BetterSMS
             link = null;
             if (mlt != null)
             {
-                return mlt.Click(graphics, p, new Point(txtRect.X, txtRect.Y + locationY), out link);
+                return mlt.Click(graphics, p, new Point(txtRect.X, txtRect.Y + locationY + (mmlt != null ? mmlt.Height : 0)), out link);
             }
             return -1;
         }
@@ -646,7 +646,7 @@ namespace BetterSMS
         public void DrawLinkRectangles(Graphics graphics, int link)
         {
             if (mlt != null)
-                mlt.DrawLinkRectangles(graphics, link, new Point(txtRect.X, txtRect.Y + locationY));
+                mlt.DrawLinkRectangles(graphics, link, new Point(txtRect.X, txtRect.Y + locationY + (mmlt != null ? mmlt.Height : 0)));
         }
         #region props
         public int LinksCount
@@ -719,9 +719,9 @@ namespace BetterSMS
         {
             if (mlt == null || linkNo > mlt.LinksCount - 1)
                 return null;
-            List<Rectangle> result = mlt.links[linkNo].rects;
-            foreach (Rectangle r in result)
-                r.Offset(txtRect.X, txtRect.Y);
+            List<Rectangle> result = new List<Rectangle>();
+            foreach (Rectangle r in mlt.links[linkNo].rects)
+                result.Add(new Rectangle(r.X + txtRect.X, r.Y + txtRect.Y + (mmlt != null ? mmlt.Height : 0), r.Width, r.Height));
             return result;
         }
         /// <summary>
@@ -908,6 +908,7 @@ namespace BetterSMS
 				for (int i = 0; i < Program.maxScreen; i += b.Width)
 					gfx.DrawImage(b, i, 0);
 			}            
+			b.Dispose();
 		}
 		/// <summary>
 		/// A one-pixel-high line with a dot every third pixel on the background colour. Example:

@@ -34,9 +34,9 @@ namespace BetterSMS
 		    // Width and height minus one keep the outline inside the control.
 		    Rectangle rect = new Rectangle( 0, 0, Bounds.Width - 1, Bounds.Height- 1 );		    
             
-            pe.Graphics.FillRectangle( new SolidBrush( SystemColors.Info ), rect );               
+            pe.Graphics.FillRectangle( SystemBrushes.Info, rect );               
 						
-			pe.Graphics.DrawRectangle( new Pen( SystemColors.InfoText), rect );
+			pe.Graphics.DrawRectangle( SystemPens.InfoText, rect );
 
             SizeF size = pe.Graphics.MeasureString("A", fontTitle);
 
@@ -44,12 +44,12 @@ namespace BetterSMS
             // line gives 16 + 19 = 35px.
             rect.Height = (MARGIN * 2) + (int)size.Height;
 
-            pe.Graphics.DrawRectangle(new Pen(SystemColors.InfoText), rect);
+            pe.Graphics.DrawRectangle(SystemPens.InfoText, rect);
 
-            pe.Graphics.DrawString(title, fontTitle, new SolidBrush(SystemColors.InfoText), MARGIN, MARGIN);
+            pe.Graphics.DrawString(title, fontTitle, SystemBrushes.InfoText, MARGIN, MARGIN);
             // The body starts one margin below the title band and is inset by a margin on each
             // side.
-            pe.Graphics.DrawString(body, Font, new SolidBrush(SystemColors.InfoText), new RectangleF(MARGIN, rect.Height + MARGIN, this.ClientRectangle.Width - 2 * MARGIN, this.ClientRectangle.Height - rect.Height - MARGIN), Program.drawFormatLeftTop);			
+            pe.Graphics.DrawString(body, Font, SystemBrushes.InfoText, new RectangleF(MARGIN, rect.Height + MARGIN, this.ClientRectangle.Width - 2 * MARGIN, this.ClientRectangle.Height - rect.Height - MARGIN), Program.drawFormatLeftTop);			
 		    base.OnPaint (pe);
 		}
 

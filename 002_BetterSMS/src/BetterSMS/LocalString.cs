@@ -491,7 +491,7 @@ namespace BetterSMS
                     {
                         // FileMode.Open throws if the file was removed after the Exists check. The
                         // catch reports it like any other read error, and localString stays null.
-                        fs = new FileStream(fileName, FileMode.Open);
+                        fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
                         XmlReaderSettings settings = new XmlReaderSettings();
                         // A file containing a DTD makes the reader throw. The catch below reports
                         // it, and the English defaults are used instead.
@@ -539,7 +539,7 @@ namespace BetterSMS
 
             // e.LineNumber points into the translation file, so the message tells the translator
             // where the unrecognized element is.
-            string message = "Unable to read xml: unknown element: " + e.Element.ToString() + " at line " + e.LineNumber;
+            string message = "Unable to read xml: unknown element: " + e.Element.Name + " at line " + e.LineNumber;
             MessageBox.Show(message,
                 "SAH", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
 

@@ -336,7 +336,8 @@ namespace BetterSMS {
                 // height 28, smsAreaHeight 9 and 19 pixels for the number.
                 rect.Height -= smsAreaHeight;
                 gfx.DrawString(day.ToString(), font, textBrush, rect, Program.drawFormatCenter);
-                gfx.FillRectangle(new SolidBrush(Color.FromArgb(200, 100, 100)), Rectangle.Round(smsRect));
+                using (SolidBrush badge = new SolidBrush(Color.FromArgb(200, 100, 100)))
+                    gfx.FillRectangle(badge, Rectangle.Round(smsRect));
                 smsRect.X += 1;
                 smsRect.Width -= 1;
                 gfx.DrawString(smsCount.ToString(), MessageCalendarCtrl.smallFont, textBrush, smsRect, Program.drawFormatCenter);
@@ -508,7 +509,7 @@ namespace BetterSMS {
             }
             else
             {
-                gfxOffscreen.FillRectangle(new SolidBrush(SystemColors.Window), 0, 0, this.Size.Width, this.Size.Height);
+                gfxOffscreen.FillRectangle(SystemBrushes.Window, 0, 0, this.Size.Width, this.Size.Height);
             }
             Point currPoint = new Point(MARGIN_X + innerLocation.X, MARGIN_Y + innerLocation.Y);
             // DrawDay and the symbol methods rebuild the hit areas on every draw, so clear them

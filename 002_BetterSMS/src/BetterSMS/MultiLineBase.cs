@@ -659,6 +659,7 @@ namespace BetterSMS
             if (linesC[iter].mlbcode == MLBCodes.text)
             {
                 linesC[iter].data = (linesC[iter].data as string) + "...";
+                linesC[iter].width = graphics.MeasureString(linesC[iter].data as string, font).Width;
             }
             else
             {

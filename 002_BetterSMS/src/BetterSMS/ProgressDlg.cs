@@ -18,7 +18,7 @@ namespace BetterSMS
 
         Bitmap appNameBmp;
         Point appNamePt;
-        double scale;
+        double scale = 1;
 
         Point verPt;
         /// <summary>
@@ -136,7 +136,7 @@ namespace BetterSMS
                 e.Graphics.DrawImage(appNameBmp, appNamePt.X, appNamePt.Y);
             }
             // labelVersion stays hidden; its text is drawn here so it sits on the logo.
-            e.Graphics.DrawString(labelVersion.Text, labelVersion.Font, new SolidBrush(Color.Black), verPt.X, verPt.Y);
+            e.Graphics.DrawString(labelVersion.Text, labelVersion.Font, Brushes.Black, verPt.X, verPt.Y);
             base.OnPaint(e);
         }
 
@@ -144,7 +144,7 @@ namespace BetterSMS
         {
             if (appNameBmp != null)
             {
-                scale = Shorten(ref appNameBmp, this.ClientSize);
+                scale *= Shorten(ref appNameBmp, this.ClientSize);
 
                 appNamePt.X = (this.ClientRectangle.Width - appNameBmp.Width) / 2;
                 appNamePt.Y = this.ClientSize.Height - appNameBmp.Height;

@@ -426,8 +426,8 @@ namespace BetterSMS
 			// are used instead.
 			if(saturation == 0)
 			{
-				contactBarInBkg = Color.FromArgb(13241356);
-				contactBarOutBkg = Color.FromArgb(2199366);
+				contactBarInBkg = Color.FromArgb(255, Color.FromArgb(13241356));
+				contactBarOutBkg = Color.FromArgb(255, Color.FromArgb(2199366));
 				contactBarInText = Color.White;
 				contactBarOutText = Color.White;
 				contactBarOutBkgGrayed = Color.FromArgb(186, 207, 192);
@@ -522,8 +522,8 @@ namespace BetterSMS
 			
 			if(saturation == 0)
 			{
-				contactBarInBkg = Color.FromArgb(13241356);
-				contactBarOutBkg = Color.FromArgb(2199366);
+				contactBarInBkg = Color.FromArgb(255, Color.FromArgb(13241356));
+				contactBarOutBkg = Color.FromArgb(255, Color.FromArgb(2199366));
 				contactBarInText = Color.White;
 				contactBarOutText = Color.White;
 				contactBarOutBkgGrayed = Color.FromArgb(186, 207, 192);
@@ -618,13 +618,11 @@ namespace BetterSMS
 		/// </summary>
 		public static void SaveColorSchema()
 		{
-			GlobalOptions.colorScheme.Value = "test";
-			
 			if ((string)GlobalOptions.colorScheme != "default_black"
 			    && (string)GlobalOptions.colorScheme != "default_white")
 			{
 				String Name = Utils.GetAppPath()
-					+@"\"+(string)GlobalOptions.colorScheme+@" col.xml";
+					+@"\"+(string)GlobalOptions.colorScheme+@" col3.xml";
 				Save(Name);
 			}
 		}

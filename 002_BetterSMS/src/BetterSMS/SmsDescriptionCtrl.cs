@@ -93,14 +93,16 @@ namespace BetterSMS
 				rect.Y = ((Form)this.Parent).ClientRectangle.Bottom - SmsDescriptionCtrl.MARGIN_OUT - rect.Height;
 			}
 			this.Bounds = rect;
+			g.Dispose();
 		}
 
 		protected override void OnPaint(PaintEventArgs pe)
 		{
 			Rectangle r = new Rectangle(0,0, Bounds.Width - 1, Bounds.Height -1);
-			pe.Graphics.FillRectangle(new SolidBrush(SystemColors.Info), r);
-			pe.Graphics.DrawRectangle(new Pen(SystemColors.InfoText), r);
-			smsDescription.Draw(pe.Graphics, new SolidBrush(SystemColors.InfoText), new Point(SmsDescriptionCtrl.MARGIN, SmsDescriptionCtrl.MARGIN), this.Font, fromLine, maxLinesInOneWin);
+			pe.Graphics.FillRectangle(SystemBrushes.Info, r);
+			pe.Graphics.DrawRectangle(SystemPens.InfoText, r);
+			using (SolidBrush text = new SolidBrush(SystemColors.InfoText))
+				smsDescription.Draw(pe.Graphics, text, new Point(SmsDescriptionCtrl.MARGIN, SmsDescriptionCtrl.MARGIN), this.Font, fromLine, maxLinesInOneWin);
 			base.OnPaint (pe);
 		}
 

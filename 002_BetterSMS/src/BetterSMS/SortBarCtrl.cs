@@ -141,7 +141,8 @@ namespace BetterSMS
                 Win32.Win32GDI.GradientFill2(bg, new Rectangle(mid, 0, barBmp.Width - mid - 1, barBmp.Height - 1), gradFrom, gradTo, Win32.Win32GDI.FillDirection.LeftToRight);
 
                 //border - bitmap
-                bg.DrawLine(new Pen(underlineCol), 0, ClientRectangle.Height - 1, ClientRectangle.Width - 1, ClientSize.Height - 1);
+                using (Pen underline = new Pen(underlineCol))
+                    bg.DrawLine(underline, 0, ClientRectangle.Height - 1, ClientRectangle.Width - 1, ClientSize.Height - 1);
 
                 //button images - buttons are smaller then bitmap
 
@@ -164,8 +165,11 @@ namespace BetterSMS
                     // dark line plus a hue-based line.
                     if (i > 0)
                     {
-                        bg.DrawLine(new Pen(vertLineCol1), buttons[i].rect.Left - 1, 2, buttons[i].rect.Left - 1, HEIGHT - 4);
-                        bg.DrawLine(new Pen(vertLineCol2), buttons[i].rect.Left, 2, buttons[i].rect.Left, HEIGHT - 4);
+                        using (Pen line1 = new Pen(vertLineCol1), line2 = new Pen(vertLineCol2))
+                        {
+                            bg.DrawLine(line1, buttons[i].rect.Left - 1, 2, buttons[i].rect.Left - 1, HEIGHT - 4);
+                            bg.DrawLine(line2, buttons[i].rect.Left, 2, buttons[i].rect.Left, HEIGHT - 4);
+                        }
                     }
                 }
             }

@@ -279,9 +279,9 @@ namespace BetterSMS
         {
             try
             {
-                // The message is opened before the switch, so if it was deleted the constructor
-                // throws for every button, including "command1"; finally still hides the popup.
-                SmsMessage sms = new SmsMessage((sender as Notifications.NotificationWithSoftKeys).itemId);
+                // The message is opened only by the buttons that act on it. If it was deleted,
+                // or never read so the id is null, they do nothing; finally still hides the popup.
+                ItemId id = (sender as Notifications.NotificationWithSoftKeys).itemId;
                 switch (e.Response)
                 {
                     case "command1":
@@ -292,16 +292,17 @@ namespace BetterSMS
                         Process.Start(appname, "");
                         break;
                     case "command2":
-                        sms.Delete();
+                        new SmsMessage(id).Delete();
                         break;
                     case "command3":
                         Phone p = new Phone();
-                        p.Talk(sms.From.Address);
+                        p.Talk(new SmsMessage(id).From.Address);
                         break;
                     default:
                         break;
                 }
             }
+            catch { }
             finally
             {
                 RemoveOurNotification();

@@ -36,6 +36,7 @@ namespace BetterSMS
                     SmsMessage m = new SmsMessage(IdItems[0]);
                     ChangeReadSmsState(m);
                 }
+                catch { } // the message can be deleted in between
                 finally 
                 {
                     // The head is removed even if loading the message throws, so one bad id cannot

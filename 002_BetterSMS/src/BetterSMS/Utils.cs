@@ -173,7 +173,7 @@ namespace BetterSMS
             gfx.GradientFill(new Rectangle(selHalfWidth, yPos, formWidth - selHalfWidth, height), color, halfColor, Win32GDI.FillDirection.LeftToRight);
 
 
-            gfx.DrawString(txt, replyBarFont, new SolidBrush(Color.White), new RectangleF(4, yPos, formWidth - 4, height), Program.drawFormatLeft);
+            gfx.DrawString(txt, replyBarFont, Brushes.White, new RectangleF(4, yPos, formWidth - 4, height), Program.drawFormatLeft);
 
         }
 

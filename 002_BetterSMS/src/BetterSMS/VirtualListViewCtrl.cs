@@ -51,8 +51,8 @@ namespace BetterSMS
         protected VirtualListViewCtrl(MyContact myContact)
         {
             this.myContact = myContact;
-            scrollStep = MultiLineBase.MeasureLineHeight(
-                    this.CreateGraphics(), ConversationItem.fontBody);
+            using (Graphics g = this.CreateGraphics())
+                scrollStep = MultiLineBase.MeasureLineHeight(g, ConversationItem.fontBody);
             CreateVScrollBar();
             ResetListToStartPos();
         }
@@ -171,12 +171,7 @@ namespace BetterSMS
                 {
                     Rectangle rec = recs[0];
                     for (int i = 1; i < recs.Count; i++)
-                    {
-                        rec.X = Math.Min(rec.X, recs[i].X);
-                        rec.Y = Math.Min(rec.Y, recs[i].Y);
-                        rec.Width = Math.Max(rec.Left, recs[i].Left) - rec.X;
-                        rec.Height = Math.Max(rec.Bottom, recs[i].Bottom) - rec.Y;
-                    }
+                        rec = Rectangle.Union(rec, recs[i]);
                     rec.Offset(0, item.LocationY);
                     rec.Intersect(ClientRectangle);
 
@@ -564,8 +559,8 @@ namespace BetterSMS
                                                 Rectangle clipRgn)
         {
             if (clipRgn.Height == 0) return;
-            offScreenGraphics.FillRectangle(
-                new SolidBrush(SahColorScheme.conversBackground), clipRgn);
+            using (SolidBrush background = new SolidBrush(SahColorScheme.conversBackground))
+                offScreenGraphics.FillRectangle(background, clipRgn);
 
             if (Items.Count != 0 && ViewsValid)
             {

@@ -251,6 +251,7 @@ namespace Gfx
 				BmpOperationAction.Opacity(
 					(byte*)bitmapLocked.bitmapData.Scan0,
 					(int)(iinfo.Width*iinfo.Height), alpha);
+				bitmapLocked.Unlock();
 				iimage = (IImage)bitmapLocked.ibitmap;
 			}
 		}

@@ -216,7 +216,8 @@ namespace Gfx
             // The resource is copied into a MemoryStream; GetBuffer can be longer than the data, so
             // the real length goes separately in size.
             MemoryStream mms = new MemoryStream();
-            asm.GetManifestResourceStream(asm.GetName().Name + pictName).CopyTo(mms);
+            using (Stream resource = asm.GetManifestResourceStream(asm.GetName().Name + pictName))
+                resource.CopyTo(mms);
             byte[] buf = mms.GetBuffer();
             uint size = (uint)mms.Length;
 
@@ -236,6 +237,7 @@ namespace Gfx
             imagingResource.Draw(dstHdc, ref rcdst, new IntPtr(0));
 
             gfxDst.ReleaseHdc(dstHdc);
+            if (Marshal.IsComObject(imagingResource)) Marshal.FinalReleaseComObject(imagingResource);
         }
 
         private static void CopyGraphics(Graphics gxSrc, Graphics gxDest, int width, int height)
@@ -264,7 +266,8 @@ namespace Gfx
             {
                 using (Graphics gfx = Graphics.FromImage(bmp))
                 {
-                    gfx.DrawRectangle(new Pen(color), 0, 0, 1, 1);
+                    using (Pen pen = new Pen(color))
+                        gfx.DrawRectangle(pen, 0, 0, 1, 1);
                 }
                 destGfx.AlphaBlend(x, y, width, height, bmp, 0, 0, 1, 1, sourceConstantAlpha);
             }
@@ -425,13 +428,14 @@ namespace Gfx
             for (i = 0; i < count; ++i)
             {
                 Rectangle rc;
-                // Side piece 4 is built screen-tall and bottom edge 6 screen-wide, so any button
-                // up to maxScreen can be cut from them without stretching.
+                // Side piece 4 is built screen-tall and the top and bottom edges 1 and 6
+                // screen-wide, so any button up to maxScreen can be cut from them without
+                // stretching.
                 if (i == 4)
                 {
                     rc = new Rectangle(0, 0, cornerData.rMaskSize[i].Width, BetterSMS.Program.maxScreen);
                 }
-                else if (i == 6)
+                else if (i == 6 || i == 1)
                 {
                     rc = new Rectangle(0, 0, BetterSMS.Program.maxScreen, cornerData.rMaskSize[i].Height);
                 }
@@ -634,6 +638,7 @@ namespace Gfx
             BmpOperation.ConvertToIBitmapImage(srcBmpData, out bmpa);
             gfx.TranspBitmapDraw((IImage)bmpa, new Rectangle(locx, locy, bmp.Width, bmp.Height));
             bmp.UnlockBits(srcBmpData);
+            if (Marshal.IsComObject(bmpa)) Marshal.FinalReleaseComObject(bmpa);
 
             if (color == RoundedBitmapOutColor.white)
                 for (i = 0; i < 8; ++i)
@@ -699,6 +704,7 @@ namespace Gfx
             // Clone with true makes its own copy of the pixels, so iimage does not depend on bmp's
             // locked buffer.
             ops.Clone(ref rcSrc, out bmpa, true);
+            if (Marshal.IsComObject(ops)) Marshal.FinalReleaseComObject(ops);
             iimage = (IImage)bmpa;
             bmp.UnlockBits(srcBmpData);
         }

@@ -154,7 +154,7 @@ namespace MapiHelper
 				id = new byte[size];
 				IntPtr ptrEntryId = Marshal.ReadIntPtr(ptr + IntPtr.Size);
 				for (int i = 0; i < size; i++)
-					id[i] = Marshal.ReadByte(ptrEntryId, i);
+					hashcode ^= id[i] = Marshal.ReadByte(ptrEntryId, i);
 			}
 			#endregion
 			#region public properties
@@ -213,8 +213,8 @@ namespace MapiHelper
 			#endregion
 			#region constructors
 			/// <summary>
-			/// Layout in int units: entry ID pair at 0, parent ID pair at 2, flags at 4. With
-			/// 4-byte ints that is bytes 0, 8 and 16.
+			/// Layout in int units: entry ID pair at 0, parent ID pair at 2, string format flags at
+			/// 4, message class at 5, message flags at 6. With 4-byte ints that is bytes 0, 8 and 24.
 			/// </summary>
 			public NEWMAIL_NOTIFICATION_E(uint ptrNoticationBody)
 			{
@@ -224,7 +224,7 @@ namespace MapiHelper
 				//parentId
 				parentID = new EntryID((IntPtr)ptrNoticationBody + (intSize * 2));
 				//flags
-				flags = (EMessageFlags)Win32.Runtime.InteropServices.MarshalEx.ReadUInt32((IntPtr)ptrNoticationBody, intSize * 4);
+				flags = (EMessageFlags)Win32.Runtime.InteropServices.MarshalEx.ReadUInt32((IntPtr)ptrNoticationBody, intSize * 6);
 			}
 			#endregion
 		}
@@ -246,7 +246,7 @@ namespace MapiHelper
 				//parentId
 				parentID = new ItemId((new EntryID((IntPtr)ptrNoticationBody + (intSize * 2))).AsByteArray);
 				//flags
-				flags = (EMessageFlags)Win32.Runtime.InteropServices.MarshalEx.ReadUInt32((IntPtr)ptrNoticationBody, intSize * 4);
+				flags = (EMessageFlags)Win32.Runtime.InteropServices.MarshalEx.ReadUInt32((IntPtr)ptrNoticationBody, intSize * 6);
 			}
 			#endregion
 		}

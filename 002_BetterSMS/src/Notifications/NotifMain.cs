@@ -54,7 +54,9 @@ namespace Notifications
       if (GlobalOptions.homeScreenMenu)
       {
         HomeScreenMenuNotif.Setup();
-        SetSmsUnreadStateNotif();
+        // Setup turns the option off when the Contacts entry can't be read.
+        if (GlobalOptions.homeScreenMenu)
+          SetSmsUnreadStateNotif();
       }
 
     }

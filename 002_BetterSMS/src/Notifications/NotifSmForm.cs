@@ -354,8 +354,9 @@ namespace Notifications
             this.mc = mc;
 
             // Taken before this form is brought forward, so Hide and Dismiss can hand focus back
-            // to what was in front.
-            hwndBackWindow = Utils.GetForegroundWindow();
+            // to what was in front; a repeat Show over the pop-up in front keeps the earlier one.
+            IntPtr front = Utils.GetForegroundWindow();
+            if (front != Handle) hwndBackWindow = front;
 
             // The screen is captured only while the pop-up is hidden, so the backdrop shows the
             // other window rather than this form. A repeat Show over a visible form keeps the old

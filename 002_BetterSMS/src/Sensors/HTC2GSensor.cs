@@ -42,6 +42,8 @@ namespace Sensors {
                                     Program.APP_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                 }
 
+                rk1.Close();
+                rk2.Close();
                 return new HTC2GSensor();
             }
             catch
@@ -84,6 +86,8 @@ namespace Sensors {
                     MessageBox.Show(Program.lang.rebootRequired,
                                     Program.APP_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                 }
+                rk1.Close();
+                rk2.Close();
             }
             catch
             {

@@ -186,8 +186,9 @@ namespace Sensors
                     RegistryKey key = Registry.LocalMachine.OpenSubKey(registryKey);
                     if (key == null) throw (new Exception());
 
-                    val = (int)key.GetValue(registryValue);
+                    object value = key.GetValue(registryValue);
                     key.Close();
+                    val = (int)value;
                 }
                 catch
                 {

@@ -183,7 +183,7 @@ namespace BetterSMS.ConversationScreen
 				foreach (MyContact mc in myContacts)
 				{
 					// The file has no time stamp because the folder name already carries one.
-					path = dir + "\\" + mc.Name + (checkBoxHTML.Checked ? ".htm" : ".txt");
+					path = dir + "\\" + string.Join("_", mc.Name.Split(Path.GetInvalidFileNameChars())) + (checkBoxHTML.Checked ? ".htm" : ".txt");
 					result = Archives.ExportToFile(mc, checkBoxHTML.Checked, checkIncludeTalks.Checked, comboBoxSMSFilter.SelectedIndex, path);
 					// Stops at the first failure; files already written stay, and no success
 					// message is shown.
@@ -200,7 +200,7 @@ namespace BetterSMS.ConversationScreen
 			{
 				path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 				String baseDir = path;
-				path = baseDir + "\\" + myContact.Name + " " + DateTime.Now.ToString("yy-MM-dd HH.mm") + (checkBoxHTML.Checked ? ".htm" : ".txt");
+				path = baseDir + "\\" + string.Join("_", myContact.Name.Split(Path.GetInvalidFileNameChars())) + " " + DateTime.Now.ToString("yy-MM-dd HH.mm") + (checkBoxHTML.Checked ? ".htm" : ".txt");
 				result = Archives.ExportToFile(myContact, checkBoxHTML.Checked, checkIncludeTalks.Checked, comboBoxSMSFilter.SelectedIndex, path);
 				if (result)
 				{

@@ -51,6 +51,7 @@ namespace BetterSMS.Links
                 apftc.ShowDialog();
                 apftc.Dispose();
             }
+            dialog.Dispose();
             // The dialog closes whether or not a contact was chosen or the number was added.
             Close();
         }

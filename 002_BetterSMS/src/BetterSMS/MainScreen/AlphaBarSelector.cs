@@ -15,7 +15,9 @@ namespace BetterSMS.MainScreen
 
         public static int Compare(ArrSortHelper x, ArrSortHelper y)
         {
-            return x.name.CompareTo(y.name);
+            // A letter's marker (srcIdx -1) goes before a contact of the same name.
+            int result = x.name.CompareTo(y.name);
+            return result != 0 ? result : x.srcIdx.CompareTo(y.srcIdx);
         }
     }
 

@@ -846,8 +846,8 @@ namespace BetterSMS.MainScreen
             ccd.ChoosePropertyOnly = true;
             ccd.Owner = this;
             ccd.RequiredProperties = new ContactProperty[] { 
-                 ContactProperty.WorkTelephoneNumber |ContactProperty.HomeTelephoneNumber |ContactProperty.MobileTelephoneNumber
-               | ContactProperty.Telephone | ContactProperty.Telephone2 | ContactProperty.Telephone3};
+                 ContactProperty.WorkTelephoneNumber, ContactProperty.HomeTelephoneNumber, ContactProperty.MobileTelephoneNumber,
+                 ContactProperty.Telephone, ContactProperty.Telephone2, ContactProperty.Telephone3};
 
             try
             {
@@ -855,11 +855,15 @@ namespace BetterSMS.MainScreen
             }
             catch
             {
+                ccd.Dispose();
                 return "";
             }
 
             if (ccd.SelectedContact == null)
+            {
+                ccd.Dispose();
                 return "";
+            }
 
             ccd.Title = Program.lang.callView;
 

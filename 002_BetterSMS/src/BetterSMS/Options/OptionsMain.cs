@@ -27,7 +27,7 @@ namespace BetterSMS.Options
 
         /// <summary>
         /// Stays -1 when the stored language matches no table row, which leaves the combo with no
-        /// selection.
+        /// selection; Done then keeps the stored language.
         /// </summary>
         private int lang = -1;
 
@@ -190,7 +190,7 @@ namespace BetterSMS.Options
                     RemoveAutoStart();
             }
 
-            if (LocalString.languages[comboLang.SelectedIndex, 1] != (string)GlobalOptions.language)
+            if (comboLang.SelectedIndex != -1 && LocalString.languages[comboLang.SelectedIndex, 1] != (string)GlobalOptions.language)
             {
                 GlobalOptions.language.SaveIfDiff(LocalString.languages[comboLang.SelectedIndex, 1]);
                 // Strings are reloaded first so the restart notice appears in the newly chosen
