@@ -414,15 +414,31 @@ namespace BetterSMS.Tests
         }
 
         [Fact]
-        public void BubbleOfAMessageToSeveralContactsStaysInsideTheList()
+        public void MessageToSeveralContactsStaysInsideTheListWithItsLinksUnderTheHeader()
         {
-            Open(Data + "<sms id='4' folder='Sent Items' received='2026-12-06T10:00:00' lastModified='2026-12-06T10:00:00' read='true' flags='32'>"
+            Func<int, string, string> toSeveral = (id, body) => "<sms id='" + id + "' folder='Sent Items' received='2026-12-0" + id
+                + "T10:00:00' lastModified='2026-12-06T10:00:00' read='true' flags='32'>"
                 + "<to address='" + Anna + "' name='Nowak, Anna' /><to address='" + John + "' name='Smith, John' />"
-                + "<to address='+48500100200' name='' /><body>OK</body></sms>", "Nowak, Anna");
+                + "<to address='+48500100200' name='' /><body>" + body + "</body></sms>";
+            Open(Data + toSeveral(6, "Photos at www.example.com") + toSeveral(7, "OK"), "Nowak, Anna");
             // The newest message, under its header of the other recipients, is wider than its text.
             Key(List, Keys.Up);
             Rectangle bubble = Phone.Run(() => Field<Rectangle>(List.Items[List.SelectedIndex].View, "blockRect"));
             Assert.InRange(bubble.Right, bubble.Left + 1, Phone.Run(() => List.ClientWidth));
+
+            // The list tells whether a link is in view by its rectangle, which lies in the text
+            // under the header.
+            Key(List, Keys.Up);
+            ConversationItem view = Phone.Run(() => List.Items[List.SelectedIndex].View);
+            Rectangle text = Field<Rectangle>(view, "txtRect");
+            Rectangle link = Phone.Run(delegate ()
+            {
+                using (Graphics g = List.CreateGraphics())
+                    return view.GetLinksRectangles(g, 0).Single();
+            });
+            object header = Field<object>(view, "mmlt");
+            Assert.InRange(link.Top, text.Top + (int)header.GetType().GetProperty("Height", Members).GetValue(header), text.Bottom - 1);
+            Assert.InRange(link.Left, text.Left + 1, text.Right - 1);
         }
 
         [Fact]

@@ -312,11 +312,18 @@ namespace BetterSMS.Tests
         [Fact]
         public void ShownMessageIsMarkedReadInTheStore()
         {
-            MyContactCollection list = Load(Piotr, In(1, "Inbox", T(1, 8), false, "602345678", "unread"));
+            MyContactCollection list = Load(Piotr, In(1, "Inbox", T(1, 8), false, "602345678", "unread"),
+                In(2, "Inbox", T(1, 9), false, "602345678", "deleted"));
             MyContact piotr = Entry(list, "Kowalski, Piotr");
-            ItemId id = Items(piotr, MessageOrCall.MOCEnum.SMS)[0].ItemID;
+            ItemId id = Items(piotr, MessageOrCall.MOCEnum.SMS)[0].ItemID, gone = Items(piotr, MessageOrCall.MOCEnum.SMS)[1].ItemID;
             Advise(list);
-            Phone.Run(() => UnreadProcessor.Add(id));
+            // A message deleted before its turn is skipped.
+            Phone.Run(delegate
+            {
+                new SmsMessage(gone).Delete();
+                UnreadProcessor.Add(gone);
+                UnreadProcessor.Add(id);
+            });
             try
             {
                 Assert.True(Phone.WaitFor(() => new SmsMessage(id).Read));

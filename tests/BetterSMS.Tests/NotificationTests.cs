@@ -182,11 +182,18 @@ namespace BetterSMS.Tests
                 Phone.Run(() => front.Dispose());
             }
 
-            // A phone without the Contacts shortcut: the option warns and turns itself off.
+            // A phone without the Contacts shortcut: the option warns and turns itself off, and
+            // a new SMS leaves the entry alone.
             File.Delete(Path.Combine(OptionsMain.GetFolderPath(Environment.SpecialFolder.StartMenu), "contacts.lnk"));
-            Assert.Equal(new[] { "Can not set Home Screen menu notification" }, OptionsTests.Answering(() => NotifMain.Setup()));
+            Assert.Equal(new[] { "Can not set Home Screen menu notification" }, OptionsTests.Answering(delegate
+            {
+                NotifMain.SwitchOff();
+                NotifMain.Setup();
+            }));
             GlobalOptions.LoadFromRegistry();
             Assert.False((bool)GlobalOptions.homeScreenMenu);
+            Sms("Option off");
+            Assert.Equal(other, MostRecentEvent());
         }
     }
 }

@@ -140,6 +140,14 @@ namespace BetterSMS.Tests
                 GlobalOptions.LoadFromRegistry();
                 Assert.Equal("PL", (string)GlobalOptions.language);
                 Assert.Equal(new[] { "Uruchom aplikację ponownie, aby zmiany zostały wprowadzone" }, shown);
+
+                // A language the list lacks (a translator's own file) is kept, and the other pages save.
+                GlobalOptions.language.SaveIfDiff("DE");
+                GlobalOptions.warnURLNavigation.SaveIfDiff(true);
+                Assert.Empty(Options(control => ((CheckBox)control("checkBoxWarnURL")).Checked = false));
+                GlobalOptions.LoadFromRegistry();
+                Assert.Equal("DE", (string)GlobalOptions.language);
+                Assert.False((bool)GlobalOptions.warnURLNavigation);
             }
             finally
             {
