@@ -638,7 +638,7 @@ namespace BetterSMS
             link = null;
             if (mlt != null)
             {
-                return mlt.Click(graphics, p, new Point(txtRect.X, txtRect.Y + locationY + (mmlt != null ? mmlt.Height : 0)), out link);
+                return mlt.Click(graphics, p, new Point(txtRect.X, BodyTop + locationY), out link);
             }
             return -1;
         }
@@ -646,9 +646,16 @@ namespace BetterSMS
         public void DrawLinkRectangles(Graphics graphics, int link)
         {
             if (mlt != null)
-                mlt.DrawLinkRectangles(graphics, link, new Point(txtRect.X, txtRect.Y + locationY + (mmlt != null ? mmlt.Height : 0)));
+                mlt.DrawLinkRectangles(graphics, link, new Point(txtRect.X, BodyTop + locationY));
         }
         #region props
+        /// <summary>
+        /// Item-local top of the message text, below the multi-contact header as it is drawn.
+        /// </summary>
+        int BodyTop
+        {
+            get { return txtRect.Y + (mmlt != null ? mmlt.Height : 0); }
+        }
         public int LinksCount
         {
             get
@@ -721,7 +728,7 @@ namespace BetterSMS
                 return null;
             List<Rectangle> result = new List<Rectangle>();
             foreach (Rectangle r in mlt.links[linkNo].rects)
-                result.Add(new Rectangle(r.X + txtRect.X, r.Y + txtRect.Y + (mmlt != null ? mmlt.Height : 0), r.Width, r.Height));
+                result.Add(new Rectangle(r.X + txtRect.X, r.Y + BodyTop, r.Width, r.Height));
             return result;
         }
         /// <summary>
