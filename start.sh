@@ -2,8 +2,8 @@
 # Builds the program and starts it under Mono with the phone's stand-ins (README, "Start").
 set -euo pipefail
 cd "$(dirname "$0")"
-dotnet build 002_BetterSMS/BetterSMS.csproj -nologo -v q
-out="$PWD/002_BetterSMS/bin/Debug/net48"
+dotnet build BetterSMS/BetterSMS.csproj -nologo -v q
+out="$PWD/BetterSMS/bin/Debug/net48"
 data="$HOME/.bettersms"
 mkdir -p "$data/registry"
 export BETTERSMS_DEVICE="${BETTERSMS_DEVICE:-$data/device.xml}"
