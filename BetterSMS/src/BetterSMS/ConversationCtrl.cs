@@ -562,7 +562,7 @@ namespace BetterSMS
                 // below returns any item in range.
                 if (SelectedIndex >= 0 && SelectedIndex < Items.Count && Items[SelectedIndex].IsMessage &&
                      Items[SelectedIndex].IsToViewPrepared)
-                { return (MessageOrCall)Items[SelectedIndex]; }
+                { return Items[SelectedIndex]; }
                 return null;
             }
         }
@@ -572,7 +572,7 @@ namespace BetterSMS
             get
             {
                 if (SelectedIndex >= 0 && SelectedIndex < Items.Count)
-                { return (MessageOrCall)Items[SelectedIndex]; }
+                { return Items[SelectedIndex]; }
                 return null;
             }
         }

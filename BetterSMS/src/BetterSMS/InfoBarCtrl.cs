@@ -37,7 +37,7 @@ namespace BetterSMS
             pe.Graphics.FillRectangle(SystemBrushes.Info, ClientRectangle);
             // One-pixel top line as the border. Text starts at y=1 below it, with a leading space
             // as left padding.
-            pe.Graphics.DrawLine(SystemPens.InfoText, 0, 0, (int)ClientRectangle.Width, 0);
+            pe.Graphics.DrawLine(SystemPens.InfoText, 0, 0, ClientRectangle.Width, 0);
             pe.Graphics.DrawString(" " + Text, Font, SystemBrushes.InfoText, new RectangleF( 0, 1, Size.Width, Size.Height), Program.drawFormatLeft);                                       
             base.OnPaint (pe);
         }
