@@ -316,7 +316,7 @@ namespace BetterSMS
                 //......................
                 case Keys.Return:
                     if (SelectedIndex >= 0 && SelectedIndex < Items.Count)
-                {   if (Items[SelectedIndex].MOCType == 5 && ReplySelected != null)
+                {   if (Items[SelectedIndex].MOCType == MessageOrCall.MOCEnum.REPLY_BAR && ReplySelected != null)
                         ReplySelected(this, EventArgs.Empty);
                     else if (Items[SelectedIndex].IsSMS) // sms/smp
                     {

@@ -294,9 +294,9 @@ namespace BetterSMS
 
 			// The index is -1 when nothing is selected.
 			if (i < 0) return; // just precaution
-			// Type 5 marks a date separator item. The item above it is used as the calendar's
-			// start item, and the calendar is not opened if the separator is first.
-			if (conversCtrl.Items[i].MOCType == 5) // if selected item is date control
+			// REPLY_BAR marks the reply bar item. The item above it is used as the calendar's
+			// start item, and the calendar is not opened if the reply bar is first.
+			if (conversCtrl.Items[i].MOCType == MessageOrCall.MOCEnum.REPLY_BAR) // if selected item is the reply bar
 			{
 				if (i > 0) i--;					// point to item above
 				else return;					// return for just a precaution
