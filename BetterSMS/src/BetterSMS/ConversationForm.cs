@@ -951,8 +951,7 @@ namespace BetterSMS
 			{
 				if (editorUpdateHight)
 				{
-					Rectangle rectangle2 = rect;
-					newSmsEditor.Bounds = rectangle2;
+					newSmsEditor.Bounds = rect;
 					int num1, num2;
 					// The editor gets the remaining height except what the list needs at a
 					// minimum.

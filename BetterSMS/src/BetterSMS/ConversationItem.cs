@@ -695,8 +695,7 @@ namespace BetterSMS
                 switch (moc.MOCType)
                 {
                     case MessageOrCall.MOCEnum.INTERDAY:
-                        int res = (int)lineSize.Height + (cip.SEPARATOR_BLOCK_TOP + cip.SEPARATOR_BLOCK_BOT) * 4;
-                        return res;
+                        return (int)lineSize.Height + (cip.SEPARATOR_BLOCK_TOP + cip.SEPARATOR_BLOCK_BOT) * 4;
                     case MessageOrCall.MOCEnum.CALL:
                         return (int)lineSize.Height + cip.SEPARATOR_BLOCK_TOP + cip.SEPARATOR_BLOCK_BOT;
                     case MessageOrCall.MOCEnum.SMS:
