@@ -17,9 +17,9 @@ namespace BetterSMS
         /// </summary>
         public static void PrepareDuration(MessageOrCall moc, ref string str)
         {
-            CallDetails mgs = (CallDetails)moc.SysObject;
+            CallDetails call = (CallDetails)moc.SysObject;
             str = Program.lang.talk + " " + str;
-            AddDuration(mgs.EndTime - mgs.StartTime, ref str);
+            AddDuration(call.EndTime - call.StartTime, ref str);
         }
 
         public static void PrepareDate(MessageOrCall moc, ref string str)

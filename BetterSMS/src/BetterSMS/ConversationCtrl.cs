@@ -151,12 +151,12 @@ namespace BetterSMS
         {
             // inversion = 0: not inverted, dark colors, when conv-bk is not bright
             // inversion = 1: inverted, bright colors, when conv-bk is bright
-            int ii = ColorManagement.ColorSpace.IsColorBright(SahColorScheme.conversBackground) ? 1 : 0; 
+            int newInversion = ColorManagement.ColorSpace.IsColorBright(SahColorScheme.conversBackground) ? 1 : 0; 
             // inversion starts at -1, so the first call always builds the images. Later
             // color-scheme changes rebuild them only when the background switches between bright
             // and not bright.
-            if (inversion == ii) return;
-            inversion = ii;
+            if (inversion == newInversion) return;
+            inversion = newInversion;
 
             System.Reflection.Assembly ass = Program.imageHiLowAssembly;
 

@@ -952,11 +952,11 @@ namespace BetterSMS
 				if (editorUpdateHight)
 				{
 					newSmsEditor.Bounds = rect;
-					int num1, num2;
+					int linesCount, resHeight;
 					// The editor gets the remaining height except what the list needs at a
 					// minimum.
-					newSmsEditor.LinesForHeight(rect.Height - conversCtrl.MinHeightView, out num1, out num2);
-					newSmsEditor.MaxLinesToShow = num1;
+					newSmsEditor.LinesForHeight(rect.Height - conversCtrl.MinHeightView, out linesCount, out resHeight);
+					newSmsEditor.MaxLinesToShow = linesCount;
 					newSmsEditor.UpdateHeight(true);
 				}
 

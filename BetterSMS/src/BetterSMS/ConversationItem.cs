@@ -507,7 +507,7 @@ namespace BetterSMS
         public void Draw(Graphics g, bool isSelected, int linkSelected)
         {
             bool isOutgoing = moc.IsOutgoing;
-            int color = StatusToColorIdx(isSelected);
+            int colorIdx = StatusToColorIdx(isSelected);
             Rectangle localBlock;
             localBlock = blockRect;
             localBlock.Y += locationY;
@@ -522,14 +522,14 @@ namespace BetterSMS
                             {
                                 case AppMessType.RECEIVED:
                                 case AppMessType.NEW_RECEIVED:
-                                    g.FastDrawRoundedRect(dialogsL, dialogSizes, localBlock, new SolidBrush(colorBackground[color]), GraphicsExtension.RoundSide.both);
+                                    g.FastDrawRoundedRect(dialogsL, dialogSizes, localBlock, new SolidBrush(colorBackground[colorIdx]), GraphicsExtension.RoundSide.both);
                                     // Received bubbles use the left-side slices and the incoming
                                     // link and time brushes, whatever the direction flag says.
                                     mlt.Draw(g, isOutgoing ? brushOutText : brushInText,
                                         brushInLink, new Point(localTxt.Left, localTxt.Top), brushInTimeText, linkSelected, true);
                                     break;
                                 case AppMessType.SENT:
-                                    g.FastDrawRoundedRect(dialogsR, dialogSizes, localBlock, new SolidBrush(colorBackground[color]), GraphicsExtension.RoundSide.both);
+                                    g.FastDrawRoundedRect(dialogsR, dialogSizes, localBlock, new SolidBrush(colorBackground[colorIdx]), GraphicsExtension.RoundSide.both);
                                     if (mmlt != null)
                                         DrawMultiHeader(g, ref localTxt);
                                     mlt.Draw(g, isOutgoing ? brushOutText : brushInText,
