@@ -684,7 +684,7 @@ namespace BetterSMS
 		/// Rebuilds the My text and emoticon submenus from the current lists. Empty entries are
 		/// skipped, and the separator and Edit item are always added last.
 		/// </summary>
-		void menuItem2_SetEmosTexts()
+		void menuItemRightMMenu_SetEmosTexts()
 		{
 			//My text
 			menuItemMyText.MenuItems.Clear();
@@ -718,7 +718,7 @@ namespace BetterSMS
 		/// all other items are removed, so the submenu is never empty while it is rebuilt. The
 		/// dummy is removed once the new items are in.
 		/// </summary>
-		void menuItem2_Popup(object sender, EventArgs e)
+		void menuItemRightMMenu_Popup(object sender, EventArgs e)
 		{
 			MenuItem miDummmy = new MenuItem();
 			miDummmy.Text = "_dummy_";
@@ -750,7 +750,7 @@ namespace BetterSMS
 			{
 				menuItemRightMMenu.MenuItems.Add(menuItemMyText);
 				menuItemRightMMenu.MenuItems.Add(menuItemEmotic);
-				menuItem2_SetEmosTexts();
+				menuItemRightMMenu_SetEmosTexts();
 			}
 			// Forward, Show and Info act on the selected message, so they are offered only when it
 			// is in view and the list has focus.
@@ -1327,7 +1327,7 @@ namespace BetterSMS
 			this.menuItemDelete.Text = Program.lang.delete;
 			this.menuItemDelete.Click += new System.EventHandler(this.menuItemDelete_Click);
 			this.menuItemRightMMenu.Text = " " + Program.lang.menu + " ";
-			this.menuItemRightMMenu.Popup += new System.EventHandler(this.menuItem2_Popup);
+			this.menuItemRightMMenu.Popup += new System.EventHandler(this.menuItemRightMMenu_Popup);
 			this.menuItemCancelMess.Text = Program.lang.cancelMess;
 			this.menuItemCancelMess.Click += new System.EventHandler(this.menuItemCancelMess_Click);
 			this.menuItemReply.Text = Program.lang.reply;
