@@ -81,35 +81,35 @@ namespace BetterSMS
       
 			{
                 // Check length of complete message (to know number of splits)
-                int charsPerMesg, partNo;
-                // CharsOfSmsCount returns true for a unicode body; it also gives the characters
-                // per part and the part count used for the length line.
+                int asciiMsgCount, unicodeMsgCount;
+                // CharsOfSmsCount returns true for a unicode body; it also gives the ASCII and the
+                // Unicode message counts used for the length line.
                 if (moc.IsOutgoing)
                 {
                     // outgoing message
-                    if (Utils.CharsOfSmsCount(theMsg.Body, out charsPerMesg, out partNo))
+                    if (Utils.CharsOfSmsCount(theMsg.Body, out asciiMsgCount, out unicodeMsgCount))
                     {
                         // unicode message
-                        lines.Add(Utils.CharsOfSmsCountMsg(theMsg.Body.Length, charsPerMesg, partNo));
+                        lines.Add(Utils.CharsOfSmsCountMsg(theMsg.Body.Length, asciiMsgCount, unicodeMsgCount));
                     }
                     else
                     {
                         // normal message
-                        lines.Add(Utils.CharsOfSmsCountMsg(theMsg.Body.Length, charsPerMesg, ""));
+                        lines.Add(Utils.CharsOfSmsCountMsg(theMsg.Body.Length, asciiMsgCount, ""));
                     }
                 }
                 else
                 {
                     // incoming message
-                    if (Utils.CharsOfSmsCount(theMsg.Body, out charsPerMesg, out partNo))
+                    if (Utils.CharsOfSmsCount(theMsg.Body, out asciiMsgCount, out unicodeMsgCount))
                     {
                         // unicode message
-                        lines.Add(Utils.CharsOfSmsCountMsg(theMsg.Body.Length, partNo, "Unicode "));
+                        lines.Add(Utils.CharsOfSmsCountMsg(theMsg.Body.Length, unicodeMsgCount, "Unicode "));
                     }
                     else
                     {
                         // normal message
-                        lines.Add(Utils.CharsOfSmsCountMsg(theMsg.Body.Length, charsPerMesg, ""));
+                        lines.Add(Utils.CharsOfSmsCountMsg(theMsg.Body.Length, asciiMsgCount, ""));
                     }
                 }
             }
