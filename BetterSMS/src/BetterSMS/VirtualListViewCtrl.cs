@@ -261,7 +261,7 @@ namespace BetterSMS
                     for (i = firstVisibleItem; i <= lastVisibleItem; i++)
                     {
                         Items[i].View.MoveUp(offset);
-                        if (DisposeInvisibleItemView((MessageOrCall)Items[i]))
+                        if (DisposeInvisibleItemView(Items[i]))
                             firstVisibleItem++;
                     }
                 }
@@ -305,7 +305,7 @@ namespace BetterSMS
                     Items[i].View.LocationY = newItemLocationY;
                     newItemLocationY = Items[i].View.Bottom;
 
-                    if (DisposeInvisibleItemView((MessageOrCall)Items[i]))
+                    if (DisposeInvisibleItemView(Items[i]))
                         firstVisibleItem++;
                 }
                 // select visible item
@@ -377,7 +377,7 @@ namespace BetterSMS
                     for (i = lastVisibleItem; i >= firstVisibleItem; i--)
                     {
                         Items[i].View.MoveDown(offset);
-                        if (DisposeInvisibleItemView((MessageOrCall)Items[i]))
+                        if (DisposeInvisibleItemView(Items[i]))
                             lastVisibleItem--;
                     }
                 }
@@ -418,7 +418,7 @@ namespace BetterSMS
                 {
                     bottom -= Items[i].View.Height;
                     Items[i].View.LocationY = bottom;
-                    if (DisposeInvisibleItemView((MessageOrCall)Items[i]))
+                    if (DisposeInvisibleItemView(Items[i]))
                         lastVisibleItem--;
                 }
 
@@ -476,7 +476,7 @@ namespace BetterSMS
                     for (i = lastVisibleItem; i >= firstVisibleItem; i--)
                     {
                         Items[i].View.MoveUp(correction);
-                        if (DisposeInvisibleItemView((MessageOrCall)Items[i]))
+                        if (DisposeInvisibleItemView(Items[i]))
                             lastVisibleItem--;
                     }
 
@@ -513,7 +513,7 @@ namespace BetterSMS
                     for (i = firstVisibleItem; i <= lastVisibleItem; i++)
                     {
                         Items[i].View.MoveDown(correction);
-                        if (DisposeInvisibleItemView((MessageOrCall)Items[i]))
+                        if (DisposeInvisibleItemView(Items[i]))
                             firstVisibleItem++;
                     }
 
@@ -568,7 +568,7 @@ namespace BetterSMS
                 Rectangle mocClientRec;
                 for (int i = firstVisibleItem; i <= lastVisibleItem; i++)
                 {
-                    moc = (MessageOrCall)Items[i];
+                    moc = Items[i];
                     if (moc.IsToViewPrepared)
                     {
                         mocClientRec = new Rectangle(0, moc.View.LocationY,
@@ -755,15 +755,15 @@ namespace BetterSMS
         void DisposeVisibleViews()
         {
             for (int i = firstVisibleItem; i <= lastVisibleItem; i++)
-                ((MessageOrCall)Items[i]).ItemViewDispose();
+                Items[i].ItemViewDispose();
         }
 
         void DisposeInisibleViews()
         {
             for (int i = 0; i < firstVisibleItem; i++)
-                ((MessageOrCall)Items[i]).ItemViewDispose();
+                Items[i].ItemViewDispose();
             for (int i = lastVisibleItem + 1; i < Items.Count; i++)
-                ((MessageOrCall)Items[i]).ItemViewDispose();
+                Items[i].ItemViewDispose();
         }
 
         public void DisposeAllViews()
@@ -996,9 +996,9 @@ namespace BetterSMS
 
             if (SelectedValid && SelectedInView)
             {
-                if (((MessageOrCall)Items[SelectedIndex]).IsToViewPrepared)
+                if (Items[SelectedIndex].IsToViewPrepared)
                     offset = Items[SelectedIndex].View.LocationY; // top ref
-                else if (SelectedIndex > 0 && ((MessageOrCall)Items[SelectedIndex - 1]).IsToViewPrepared)
+                else if (SelectedIndex > 0 && Items[SelectedIndex - 1].IsToViewPrepared)
                     offset = Items[SelectedIndex - 1].View.Bottom; // bottom ref
                 else offset = 0; // top ref
                 if (offset < 0)
@@ -1031,7 +1031,7 @@ namespace BetterSMS
             }
 
             if (SelectedValid && SelectedInView &&
-                LastVisibleValid && ((MessageOrCall)Items[lastVisibleItem]).IsToViewPrepared)
+                LastVisibleValid && Items[lastVisibleItem].IsToViewPrepared)
             {
                 // Zero or more means the last item ended inside the old client area, so the list
                 // was scrolled to its end and is rebuilt bottom-aligned instead.
