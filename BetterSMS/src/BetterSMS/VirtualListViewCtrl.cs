@@ -953,13 +953,13 @@ namespace BetterSMS
                 DisposeVisibleViews();
 
                 int newSelectedItem;
-                // Finds the first item on the given date, then from there the first SMS or item of
-                // type 6; with no match the last item is selected.
+                // Finds the first item on the given date, then from there the first SMS or INTERDAY
+                // item; with no match the last item is selected.
                 for (newSelectedItem = 0; newSelectedItem < Items.Count &&
                     Items[newSelectedItem].DateAndTime.Date != dt.Date; newSelectedItem++);
                 for (; newSelectedItem < Items.Count &&
                     !Items[newSelectedItem].IsSMS &&
-                    Items[newSelectedItem].MOCType != 6; newSelectedItem++);
+                    Items[newSelectedItem].MOCType != MessageOrCall.MOCEnum.INTERDAY; newSelectedItem++);
 
                 ViewsValid = false;
                 if (newSelectedItem == Items.Count)
