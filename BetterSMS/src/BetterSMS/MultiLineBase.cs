@@ -249,8 +249,7 @@ namespace BetterSMS
                     else if (m.Groups["color"].Length > 0)
                     {
                         Color c = GetColorFromStr(m.Value.Substring(3));
-                        object ext = (object)c;
-                        commandList.Add(new ExtractedCommand(MLBCodes.color, ext, m.Index - dbSlashCount));
+                        commandList.Add(new ExtractedCommand(MLBCodes.color, c, m.Index - dbSlashCount));
                         dbSlashCount += m.Length;
                     }
                 }
