@@ -332,10 +332,10 @@ namespace BetterSMS
                 else if (m.Groups["phone"].Length > 0)
                 {
                     group = m.Groups["phone"];
-                    string test = regexPhoneHelper.Replace(group.Value, "");
+                    string digits = regexPhoneHelper.Replace(group.Value, "");
                     // A phone candidate needs at least six digits; shorter runs such as years or
                     // small numbers stay plain text and are not counted as links.
-                    if (test.Length > 5)
+                    if (digits.Length > 5)
                     {
                         linksCount++;
                         commandList.Add(new ExtractedCommand(MLBCodes.phone, null, group.Index));
