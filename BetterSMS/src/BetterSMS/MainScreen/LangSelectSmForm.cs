@@ -98,16 +98,14 @@ namespace BetterSMS.MainScreen
 			}
 			else if (e.KeyCode == System.Windows.Forms.Keys.Return)
 			{
-				ListView.SelectedIndexCollection selCol = listView1.SelectedIndices;
-				if (selCol.Count > 0)
+				if (listView1.SelectedIndices.Count > 0)
 					Result(listView1.SelectedIndices[0]);
 			}
 		}
 
 		private void menuItem1_Click(object sender, EventArgs e)
 		{
-			ListView.SelectedIndexCollection selCol = listView1.SelectedIndices;
-			if (selCol.Count > 0)
+			if (listView1.SelectedIndices.Count > 0)
 				Result(listView1.SelectedIndices[0]);
 		}
 
