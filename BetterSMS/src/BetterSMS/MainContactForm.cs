@@ -49,9 +49,9 @@ namespace BetterSMS
 
       // The sort bar's three buttons map to abc, time, count, which are sort orders 1, 2 and 0;
       // this order must match the switch in sortBarCtrl_SortBarEvent.
-      this.sortBarCtrl = new SortBarCtrl(new bool[]{GlobalOptions.contactsSortOrder == 1, 
-                                                   GlobalOptions.contactsSortOrder == 2,
-                                                   GlobalOptions.contactsSortOrder == 0});
+      this.sortBarCtrl = new SortBarCtrl(new bool[]{GlobalOptions.contactsSortOrder == (int)GlobalOptions.ContactsSortOrder.ByAlpha, 
+                                                   GlobalOptions.contactsSortOrder == (int)GlobalOptions.ContactsSortOrder.ByIncomingTime,
+                                                   GlobalOptions.contactsSortOrder == (int)GlobalOptions.ContactsSortOrder.ByMostCount});
       this.Controls.Add(sortBarCtrl);
       this.sortBarCtrl.Visible = true;
       sortBarCtrl.SortBarEvent += new SortBarDelegate(sortBarCtrl_SortBarEvent);
@@ -195,13 +195,13 @@ namespace BetterSMS
       switch(se.bmpNum)
       {
         case SortBarCtrl.BmpNum.abc:
-          GlobalOptions.contactsSortOrder = 1;
+          GlobalOptions.contactsSortOrder = (int)GlobalOptions.ContactsSortOrder.ByAlpha;
           break;
         case SortBarCtrl.BmpNum.time:
-          GlobalOptions.contactsSortOrder = 2;
+          GlobalOptions.contactsSortOrder = (int)GlobalOptions.ContactsSortOrder.ByIncomingTime;
           break;
         case SortBarCtrl.BmpNum.count:
-          GlobalOptions.contactsSortOrder = 0;
+          GlobalOptions.contactsSortOrder = (int)GlobalOptions.ContactsSortOrder.ByMostCount;
           break;
         default:
           // Unknown buttons return before the compare, so nothing is saved or re-sorted.

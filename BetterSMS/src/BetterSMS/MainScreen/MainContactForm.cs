@@ -284,14 +284,14 @@ namespace BetterSMS.MainScreen
         {
             switch ((int)GlobalOptions.contactsSortOrder)
             {
-                case 1:
-                    GlobalOptions.contactsSortOrder.Value = 2;
+                case (int)GlobalOptions.ContactsSortOrder.ByAlpha:
+                    GlobalOptions.contactsSortOrder.Value = (int)GlobalOptions.ContactsSortOrder.ByIncomingTime;
                     break;
-                case 2:
-                    GlobalOptions.contactsSortOrder.Value = 0;
+                case (int)GlobalOptions.ContactsSortOrder.ByIncomingTime:
+                    GlobalOptions.contactsSortOrder.Value = (int)GlobalOptions.ContactsSortOrder.ByMostCount;
                     break;
-                case 0:
-                    GlobalOptions.contactsSortOrder.Value = 1;
+                case (int)GlobalOptions.ContactsSortOrder.ByMostCount:
+                    GlobalOptions.contactsSortOrder.Value = (int)GlobalOptions.ContactsSortOrder.ByAlpha;
                     break;
                 default:
                     break;
@@ -312,19 +312,19 @@ namespace BetterSMS.MainScreen
         /// </summary>
         private void menuItemSortOrderCount_Click(object sender, EventArgs e)
         {
-            if (GlobalOptions.contactsSortOrder.SaveIfDiff(0))
+            if (GlobalOptions.contactsSortOrder.SaveIfDiff((int)GlobalOptions.ContactsSortOrder.ByMostCount))
                 DoChangeSortOrderOperations();
         }
 
         private void menuItemSortOrderTime_Click(object sender, System.EventArgs e)
         {
-            if (GlobalOptions.contactsSortOrder.SaveIfDiff(2))
+            if (GlobalOptions.contactsSortOrder.SaveIfDiff((int)GlobalOptions.ContactsSortOrder.ByIncomingTime))
                 DoChangeSortOrderOperations();
         }
 
         private void menuItemSortOrderAbc_Click(object sender, System.EventArgs e)
         {
-            if (GlobalOptions.contactsSortOrder.SaveIfDiff(1))
+            if (GlobalOptions.contactsSortOrder.SaveIfDiff((int)GlobalOptions.ContactsSortOrder.ByAlpha))
                 DoChangeSortOrderOperations();
         }
 
@@ -726,9 +726,9 @@ namespace BetterSMS.MainScreen
             }
 
             // Only the item matching the current sort order is checked.
-            menuItemSortOrderTime.Checked = (int)GlobalOptions.contactsSortOrder == 2;
-            menuItemSortOrderCount.Checked = (int)GlobalOptions.contactsSortOrder == 0;
-            menuItemSortOrderAbc.Checked = (int)GlobalOptions.contactsSortOrder == 1;
+            menuItemSortOrderTime.Checked = (int)GlobalOptions.contactsSortOrder == (int)GlobalOptions.ContactsSortOrder.ByIncomingTime;
+            menuItemSortOrderCount.Checked = (int)GlobalOptions.contactsSortOrder == (int)GlobalOptions.ContactsSortOrder.ByMostCount;
+            menuItemSortOrderAbc.Checked = (int)GlobalOptions.contactsSortOrder == (int)GlobalOptions.ContactsSortOrder.ByAlpha;
 
         }
 
