@@ -308,7 +308,7 @@ namespace BetterSMS.MainScreen
 
         /// <summary>
         /// Re-sorts only when SaveIfDiff reports that the stored value changed. Count is 0,
-        /// alphabetical is 1 and time is 2, the same as in SetNextSortOrder and menuItem2_Popup.
+        /// alphabetical is 1 and time is 2, the same as in SetNextSortOrder and menuItemRM_Popup.
         /// </summary>
         private void menuItemSortOrderCount_Click(object sender, EventArgs e)
         {
@@ -696,7 +696,7 @@ namespace BetterSMS.MainScreen
             MessagingApplication.DisplayComposeForm(Program.outlook.SmsAccount.Name, "", "");
         }
 
-        private void menuItem2_Popup(object sender, System.EventArgs e)
+        private void menuItemRM_Popup(object sender, System.EventArgs e)
         {
 			if (infoWindowCtrl != null && infoWindowCtrl.Visible)
 				OnFirstTimeInfoWindowCtrlClose(this, EventArgs.Empty);
@@ -975,7 +975,7 @@ namespace BetterSMS.MainScreen
 			this.menuItemRM.MenuItems.Add(this.menuTools);
             this.menuItemRM.MenuItems.Add(this.menuItemExit);
             this.menuItemRM.Text = Program.lang.menu;
-            this.menuItemRM.Popup += new System.EventHandler(this.menuItem2_Popup);
+            this.menuItemRM.Popup += new System.EventHandler(this.menuItemRM_Popup);
             // 
             // menuItemNew
             // 
