@@ -52,8 +52,8 @@ namespace BetterSMS
 
         public enum BmpNum{abc=0,time=1,count=2,none=3};
 
-        private const string path1 = ".images.sortbar.sort";
-        private const string path2 = ".images_hdpi.sortbar.sort";
+        private const string pathNormalDpi = ".images.sortbar.sort";
+        private const string pathHiDpi = ".images_hdpi.sortbar.sort";
 
         private static Color gradFrom, gradTo, underlineCol, vertLineCol1, vertLineCol2;
 
@@ -86,12 +86,12 @@ namespace BetterSMS
                 // of 20 pixels).
                 if (gx.DpiY > 131)
                 {
-                    path_pref = path2;
+                    path_pref = pathHiDpi;
                     BMP_HEIGHT = 2 * 20;
                 }
                 else
                 {
-                    path_pref = path1;
+                    path_pref = pathNormalDpi;
                     BMP_HEIGHT = 20;
                 }
             }
