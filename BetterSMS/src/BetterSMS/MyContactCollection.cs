@@ -553,7 +553,7 @@ namespace BetterSMS
         // MAPI notification for SMS
         private void OnNotifySMS(IntPtr ptrNotication)
         {
-            Mapi.EEventMask mask = (Mapi.EEventMask)Win32.Runtime.InteropServices.MarshalEx.ReadUInt32(ptrNotication, 0);
+            Mapi.EEventMask mask = (Mapi.EEventMask)System.Runtime.InteropServices.Marshal.ReadInt32(ptrNotication, 0);
             // The notification body starts 8 bytes after the event mask read at offset 0; each
             // handler builds its object notification from that address.
             IntPtr offset = ptrNotication + 8;

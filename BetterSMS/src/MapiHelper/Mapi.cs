@@ -224,7 +224,7 @@ namespace MapiHelper
 				//parentId
 				parentID = new EntryID((IntPtr)ptrNoticationBody + (intSize * 2));
 				//flags
-				flags = (EMessageFlags)Win32.Runtime.InteropServices.MarshalEx.ReadUInt32((IntPtr)ptrNoticationBody, intSize * 6);
+				flags = (EMessageFlags)Marshal.ReadInt32((IntPtr)ptrNoticationBody, intSize * 6);
 			}
 			#endregion
 		}
@@ -246,7 +246,7 @@ namespace MapiHelper
 				//parentId
 				parentID = new ItemId((new EntryID((IntPtr)ptrNoticationBody + (intSize * 2))).AsByteArray);
 				//flags
-				flags = (EMessageFlags)Win32.Runtime.InteropServices.MarshalEx.ReadUInt32((IntPtr)ptrNoticationBody, intSize * 6);
+				flags = (EMessageFlags)Marshal.ReadInt32((IntPtr)ptrNoticationBody, intSize * 6);
 			}
 			#endregion
 		}
@@ -271,7 +271,7 @@ namespace MapiHelper
 				int intSize = Marshal.SizeOf(typeof(int));
 				//entryId
 				entryID = new EntryID((IntPtr)ptrNoticationBody);
-				objType = (ObjectType)Win32.Runtime.InteropServices.MarshalEx.ReadUInt32((IntPtr)ptrNoticationBody, intSize * 2);
+				objType = (ObjectType)Marshal.ReadInt32((IntPtr)ptrNoticationBody, intSize * 2);
 				//parentId
 				parentID = new EntryID((IntPtr)(ptrNoticationBody + (intSize * 3)));
 				//oldid
@@ -298,7 +298,7 @@ namespace MapiHelper
 				int intSize = IntPtr.Size;
 				//entryId
 				itemID = new ItemId((new EntryID((IntPtr)ptrNoticationBody)).AsByteArray);
-				objType = (ObjectType)Win32.Runtime.InteropServices.MarshalEx.ReadUInt32((IntPtr)ptrNoticationBody, intSize * 2);
+				objType = (ObjectType)Marshal.ReadInt32((IntPtr)ptrNoticationBody, intSize * 2);
 				//parentId
 				parentID = new ItemId((new EntryID((IntPtr)(ptrNoticationBody + (intSize * 3)))).AsByteArray);
 				//oldid
