@@ -119,7 +119,7 @@ namespace BetterSMS
             int totalMessages = 0;
             CallHistory callHistory = new CallHistory();
             totalMessages += callHistory.Count;
-            SmsAccount acc = (SmsAccount)Program.outlook.SmsAccount;
+            SmsAccount acc = Program.outlook.SmsAccount;
             // The total covers calls plus all four folders, matching the Inc calls made while
             // loading messages and calls.
             totalMessages += acc.Inbox.Count + acc.Outbox.Count +
@@ -160,7 +160,7 @@ namespace BetterSMS
 
             // try to match PimContact
             Contact cItem;
-            cItem = (Contact)Program.outlook.FindMatchingContact(PhoneNumber.TrimLeadingPlus(normalNumber), FindMatchingContactFlags.IgnoreCountryCode | FindMatchingContactFlags.SearchPhone);
+            cItem = Program.outlook.FindMatchingContact(PhoneNumber.TrimLeadingPlus(normalNumber), FindMatchingContactFlags.IgnoreCountryCode | FindMatchingContactFlags.SearchPhone);
             if (cItem == null)
             {
                 // match with unknowns

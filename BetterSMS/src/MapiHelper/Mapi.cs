@@ -297,14 +297,14 @@ namespace MapiHelper
 			{
 				int intSize = IntPtr.Size;
 				//entryId
-				itemID = new ItemId((new EntryID((IntPtr)ptrNoticationBody)).AsByteArray);
-				objType = (ObjectType)Marshal.ReadInt32((IntPtr)ptrNoticationBody, intSize * 2);
+				itemID = new ItemId((new EntryID(ptrNoticationBody)).AsByteArray);
+				objType = (ObjectType)Marshal.ReadInt32(ptrNoticationBody, intSize * 2);
 				//parentId
-				parentID = new ItemId((new EntryID((IntPtr)(ptrNoticationBody + (intSize * 3)))).AsByteArray);
+				parentID = new ItemId((new EntryID(ptrNoticationBody + (intSize * 3))).AsByteArray);
 				//oldid
-				oldID = new ItemId((new EntryID((IntPtr)(ptrNoticationBody + (intSize * 5)))).AsByteArray);
+				oldID = new ItemId((new EntryID(ptrNoticationBody + (intSize * 5))).AsByteArray);
 				//oldParentId
-				oldParentID = new ItemId((new EntryID((IntPtr)(ptrNoticationBody + (intSize * 7)))).AsByteArray);
+				oldParentID = new ItemId((new EntryID(ptrNoticationBody + (intSize * 7))).AsByteArray);
 			}
 			#endregion
 
