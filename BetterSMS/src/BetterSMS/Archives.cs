@@ -300,10 +300,10 @@ namespace BetterSMS
 							// are skipped without output.
 							switch (moc.MOCType)
 							{
-								case 1:
+								case MessageOrCall.MOCEnum.SMS:
 									ws.Write(SMSItemDescriptionHTML(moc));
 									break;
-								case 2:
+								case MessageOrCall.MOCEnum.CALL:
 									ws.Write(CallItemDescriptionHTML(moc));
 									break;
 								default:
@@ -325,10 +325,10 @@ namespace BetterSMS
 						
 							switch (moc.MOCType)
 							{
-								case 1:
+								case MessageOrCall.MOCEnum.SMS:
 									ws.Write(SMSItemDescription(moc));
 									break;
-								case 2:
+								case MessageOrCall.MOCEnum.CALL:
 									ws.Write(CallItemDescription(moc));
 									break;
 								default:

@@ -58,9 +58,9 @@ namespace BetterSMS
                     int f = (int)sms.Properties[MessageProperty.MessageFlags];
                     // Bit 1 is the read flag. It is set only when clear, and the other flag bits
                     // are kept.
-                    if ((f & 1) == 0)
+                    if ((f & (int)MapiHelper.Mapi.EMessageFlags.MSGFLAG_READ) == 0)
                     {
-                        sms.Properties[MessageProperty.MessageFlags] = f | 1;
+                        sms.Properties[MessageProperty.MessageFlags] = f | (int)MapiHelper.Mapi.EMessageFlags.MSGFLAG_READ;
                     }
                 }
                 else
