@@ -295,16 +295,16 @@ namespace MapiHelper
 			#region constructors
 			public OBJECT_NOTIFICATION_I(IntPtr ptrNoticationBody)
 			{
-				int intSize = IntPtr.Size;
+				int ptrSize = IntPtr.Size;
 				//entryId
 				itemID = new ItemId((new EntryID(ptrNoticationBody)).AsByteArray);
-				objType = (ObjectType)Marshal.ReadInt32(ptrNoticationBody, intSize * 2);
+				objType = (ObjectType)Marshal.ReadInt32(ptrNoticationBody, ptrSize * 2);
 				//parentId
-				parentID = new ItemId((new EntryID(ptrNoticationBody + (intSize * 3))).AsByteArray);
+				parentID = new ItemId((new EntryID(ptrNoticationBody + (ptrSize * 3))).AsByteArray);
 				//oldid
-				oldID = new ItemId((new EntryID(ptrNoticationBody + (intSize * 5))).AsByteArray);
+				oldID = new ItemId((new EntryID(ptrNoticationBody + (ptrSize * 5))).AsByteArray);
 				//oldParentId
-				oldParentID = new ItemId((new EntryID(ptrNoticationBody + (intSize * 7))).AsByteArray);
+				oldParentID = new ItemId((new EntryID(ptrNoticationBody + (ptrSize * 7))).AsByteArray);
 			}
 			#endregion
 
