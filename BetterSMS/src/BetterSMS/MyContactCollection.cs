@@ -556,23 +556,23 @@ namespace BetterSMS
             Mapi.EEventMask mask = (Mapi.EEventMask)System.Runtime.InteropServices.Marshal.ReadInt32(ptrNotication, 0);
             // The notification body starts 8 bytes after the event mask read at offset 0; each
             // handler builds its object notification from that address.
-            IntPtr offset = ptrNotication + 8;
+            IntPtr ptrBody = ptrNotication + 8;
             switch (mask)
             {
                 case Mapi.EEventMask.fnevObjectCopied:
-                    fnevObjectCopiedSMS(new Mapi.OBJECT_NOTIFICATION_I(offset));
+                    fnevObjectCopiedSMS(new Mapi.OBJECT_NOTIFICATION_I(ptrBody));
                     break;
                 case Mapi.EEventMask.fnevObjectCreated:
-                    fnevObjectCreatedSMS(new Mapi.OBJECT_NOTIFICATION_I(offset));
+                    fnevObjectCreatedSMS(new Mapi.OBJECT_NOTIFICATION_I(ptrBody));
                     break;
                 case Mapi.EEventMask.fnevObjectDeleted:
-                    fnevObjectDeletedSMS(new Mapi.OBJECT_NOTIFICATION_I(offset));
+                    fnevObjectDeletedSMS(new Mapi.OBJECT_NOTIFICATION_I(ptrBody));
                     break;
                 case Mapi.EEventMask.fnevObjectModified:
-                    fnevObjectModifiedSMS(new Mapi.OBJECT_NOTIFICATION_I(offset));
+                    fnevObjectModifiedSMS(new Mapi.OBJECT_NOTIFICATION_I(ptrBody));
                     break;
                 case Mapi.EEventMask.fnevObjectMoved:
-                    fnevObjectMovedSMS(new Mapi.OBJECT_NOTIFICATION_I(offset));
+                    fnevObjectMovedSMS(new Mapi.OBJECT_NOTIFICATION_I(ptrBody));
                     break;
                 case Mapi.EEventMask.fnevNewMail:
                 // New mail and this combined mask are received but cause no change, because the
