@@ -62,18 +62,18 @@ namespace BetterSMS
         public void UpdateDaySeperators()
         {
             // MinValue makes the first row start a new day.
-            DateTime today = DateTime.MinValue;
+            DateTime currentDay = DateTime.MinValue;
             for (int i = 0; i < this.Count; i++)
             {
                 DateTime itemDay = (this)[i].DateAndTime;
-                if (itemDay.Date != today.Date)
+                if (itemDay.Date != currentDay.Date)
                 {
-                    today = (this)[i].DateAndTime.Date;
+                    currentDay = (this)[i].DateAndTime.Date;
                     if ((this)[i].IsSystemItem)
                     {
                         // The post-increment moves i to the row that started the new day, so the
                         // next pass skips past it.
-                        this.Insert(i++, new MessageOrCall(MessageOrCall.MocType.DAYSEPAR, today));
+                        this.Insert(i++, new MessageOrCall(MessageOrCall.MocType.DAYSEPAR, currentDay));
                     }
                     else if (i < Count - 1 && !(this)[i + 1].IsSystemItem || (i == Count - 1 && (this)[i].MOCType == MessageOrCall.MOCEnum.INTERDAY))
                     {
