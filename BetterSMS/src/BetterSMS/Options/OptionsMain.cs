@@ -29,7 +29,7 @@ namespace BetterSMS.Options
         /// Stays -1 when the stored language matches no table row, which leaves the combo with no
         /// selection; Done then keeps the stored language.
         /// </summary>
-        private int lang = -1;
+        private int langIndex = -1;
 
         #region ctor
         public OptionsMain()
@@ -127,9 +127,9 @@ namespace BetterSMS.Options
             {
                 comboLang.Items.Add(LocalString.languages[i, 0]);
                 if ((string)GlobalOptions.language == LocalString.languages[i, 1])
-                    lang = i;
+                    langIndex = i;
             }
-            comboLang.SelectedIndex = lang;
+            comboLang.SelectedIndex = langIndex;
             comboLang.EndUpdate();
 
             checkBoxAutorotation.Checked = (bool)GlobalOptions.autoRotation;
