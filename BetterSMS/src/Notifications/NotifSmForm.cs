@@ -273,18 +273,18 @@ namespace Notifications
                 e.Graphics.DrawRectangle(new Pen(Color.Gray), rectPicture);
             }
 
-            SolidBrush blackbrush = new SolidBrush(Color.White);
+            SolidBrush whitebrush = new SolidBrush(Color.White);
             SolidBrush graybrush = new SolidBrush(Color.FromArgb(200, 200, 200));
 
             mlbText.Draw(e.Graphics, graybrush, graybrush, new Point(rectHeader.X, rectHeader.Y), -1);
             
             if (set_form_clip)
             {
-                e.Graphics.DrawString(s_name, headerFont, blackbrush, new RectangleF(rectName.X, rectName.Y, rectName.Width, rectName.Height), Program.drawFormatLeftClip);
+                e.Graphics.DrawString(s_name, headerFont, whitebrush, new RectangleF(rectName.X, rectName.Y, rectName.Width, rectName.Height), Program.drawFormatLeftClip);
             }
             else
             {
-                e.Graphics.DrawString(s_name, headerFont, blackbrush, new RectangleF(rectName.X, rectName.Y, rectName.Width, rectName.Height), Program.drawFormatCenter);
+                e.Graphics.DrawString(s_name, headerFont, whitebrush, new RectangleF(rectName.X, rectName.Y, rectName.Width, rectName.Height), Program.drawFormatCenter);
 
                 Rectangle rectDottedLine = new Rectangle(r.X, rectName.Bottom + MainScreen.MainContactListBox.DRAW_OFFSET, r.Width, 1);
                 ImageAttributes ia = new ImageAttributes();
@@ -294,7 +294,7 @@ namespace Notifications
                 e.Graphics.DrawImage(dottedline, rectDottedLine, 0, 0, r.Width, 1, GraphicsUnit.Pixel, ia);
             }
 
-            mlText.Draw(e.Graphics, blackbrush, blackbrush, new Point(rectText.X, rectText.Y), -1);
+            mlText.Draw(e.Graphics, whitebrush, whitebrush, new Point(rectText.X, rectText.Y), -1);
 
             
             base.OnPaint(e);
