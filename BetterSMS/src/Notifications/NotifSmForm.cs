@@ -129,7 +129,7 @@ namespace Notifications
             int y;
             bool set_form_clip = false;
 
-            MultiLineBase mlbText = null;
+            MultiLineBase mlHeader = null;
 
             MultiLineBase mlText;
 
@@ -159,11 +159,11 @@ namespace Notifications
             {
                 set_form_clip = true;
                 
-                mlbText = new MultiLineBase(e.Graphics, s_header, r.Width, 0, 0, new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular), int.MaxValue, false, false, false, StringAlignment.Near);
+                mlHeader = new MultiLineBase(e.Graphics, s_header, r.Width, 0, 0, new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular), int.MaxValue, false, false, false, StringAlignment.Near);
                 
-                rectHeader = new Rectangle(r.X, r.Y, r.Width, mlbText.Height);
+                rectHeader = new Rectangle(r.X, r.Y, r.Width, mlHeader.Height);
                 
-                rectName = new Rectangle(r.X, rectHeader.Y + mlbText.Height + MainScreen.MainContactListBox.DRAW_OFFSET, r.Width, (int)e.Graphics.MeasureString("A", headerFont).Height);
+                rectName = new Rectangle(r.X, rectHeader.Y + mlHeader.Height + MainScreen.MainContactListBox.DRAW_OFFSET, r.Width, (int)e.Graphics.MeasureString("A", headerFont).Height);
 
                 y = rectName.Bottom + MainScreen.MainContactListBox.DRAW_OFFSET;
 
@@ -186,8 +186,8 @@ namespace Notifications
             }
             else
             {
-                mlbText = new MultiLineBase(e.Graphics, s_header, r.Width, 0, 0, new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular), int.MaxValue, false, false, false, StringAlignment.Center);
-                rectHeader = new Rectangle(r.X, 0, r.Width, mlbText.Height);
+                mlHeader = new MultiLineBase(e.Graphics, s_header, r.Width, 0, 0, new Font(FontFamily.GenericSansSerif, 8, FontStyle.Regular), int.MaxValue, false, false, false, StringAlignment.Center);
+                rectHeader = new Rectangle(r.X, 0, r.Width, mlHeader.Height);
 
                 // The picture is limited to the full width and a third of the client height.
                 GetPicture(out image, new Size(r.Width, this.ClientSize.Height / 3), out imageSize);
@@ -276,7 +276,7 @@ namespace Notifications
             SolidBrush whitebrush = new SolidBrush(Color.White);
             SolidBrush graybrush = new SolidBrush(Color.FromArgb(200, 200, 200));
 
-            mlbText.Draw(e.Graphics, graybrush, graybrush, new Point(rectHeader.X, rectHeader.Y), -1);
+            mlHeader.Draw(e.Graphics, graybrush, graybrush, new Point(rectHeader.X, rectHeader.Y), -1);
             
             if (set_form_clip)
             {
