@@ -136,8 +136,8 @@ namespace Notifications
             //setup draw area
             Rectangle r = this.ClientRectangle;
             // Margin of twice DRAW_OFFSET on every side; the layout is measured against r.
-            int n_ = MainScreen.MainContactListBox.DRAW_OFFSET * 2;
-            r.Inflate(-n_, -n_);
+            int margin = MainScreen.MainContactListBox.DRAW_OFFSET * 2;
+            r.Inflate(-margin, -margin);
 
             // If the message cannot be read or no contact is set, the pop-up hides and releases
             // its data. This paint still finishes with whatever strings were already written,
@@ -174,7 +174,7 @@ namespace Notifications
                 if (image != null)
                 {
                     rectPicture = new Rectangle(r.X, rectName.Bottom + MainScreen.MainContactListBox.DRAW_OFFSET, imageSize.Width, imageSize.Height);
-                    rectText = new Rectangle(rectPicture.Right + n_, rectName.Bottom + MainScreen.MainContactListBox.DRAW_OFFSET, r.Width - rectPicture.Width - n_, 0);
+                    rectText = new Rectangle(rectPicture.Right + margin, rectName.Bottom + MainScreen.MainContactListBox.DRAW_OFFSET, r.Width - rectPicture.Width - margin, 0);
                 }
                 else
                 {
