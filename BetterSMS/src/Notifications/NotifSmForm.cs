@@ -316,7 +316,7 @@ namespace Notifications
             }
         }
 
-        private void GetTexts(out string s1, out string s2, out string s3)
+        private void GetTexts(out string header, out string name, out string text)
         {
             SmsMessage sm_;
             try
@@ -324,7 +324,7 @@ namespace Notifications
                 // Any failure to open the stored message is rethrown; OnPaint catches it and
                 // clears the pop-up.
                 sm_ = new SmsMessage(moc.ItemID);
-                s3 = sm_.Body;
+                text = sm_.Body;
             }
             catch
             {
@@ -332,20 +332,20 @@ namespace Notifications
                 throw new Exception();
             }
 
-            //Set s1:
+            //Set header:
             SystemState ss = new SystemState(SystemProperty.PhoneWaitingMessages);
             // The waiting-message count selects the header wording: more than 4, 2 to 4, or
             // otherwise the single-message form.
             if ((int)ss.CurrentValue > 4)
-                s1 = string.Format(Program.lang.notification1b, ss.CurrentValue, sm_.Received);
+                header = string.Format(Program.lang.notification1b, ss.CurrentValue, sm_.Received);
             else if ((int)ss.CurrentValue > 1)
-                s1 = string.Format(Program.lang.notification1a, ss.CurrentValue, sm_.Received);
+                header = string.Format(Program.lang.notification1a, ss.CurrentValue, sm_.Received);
             else
-                s1 = string.Format(Program.lang.notification2, sm_.Received);
+                header = string.Format(Program.lang.notification2, sm_.Received);
 
             // Throws when no contact is set. Because out parameters write straight to the caller,
             // header and text are already filled by then.
-            s2 = mc.Name;
+            name = mc.Name;
         }
 
         public void Show(MessageOrCall moc, MyContact mc)
