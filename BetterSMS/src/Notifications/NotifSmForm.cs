@@ -108,9 +108,9 @@ namespace Notifications
         public NotifSmForm()
         {
             InitializeComponent();
-            time = new System.Windows.Forms.Timer();
-            time.Tick += new System.EventHandler(time_Tick);
-            time.Interval = 1000;
+            hideTimer = new System.Windows.Forms.Timer();
+            hideTimer.Tick += new System.EventHandler(hideTimer_Tick);
+            hideTimer.Interval = 1000;
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -440,12 +440,12 @@ namespace Notifications
             NotifMain.Clear();
         }
 
-        System.Windows.Forms.Timer time;
+        System.Windows.Forms.Timer hideTimer;
 
-        void time_Tick(object sender, EventArgs ea)
+        void hideTimer_Tick(object sender, EventArgs ea)
         {
             // One-shot: the timer stops itself before closing the form.
-            time.Enabled = false;
+            hideTimer.Enabled = false;
 
             Clear();
         }
@@ -478,14 +478,14 @@ namespace Notifications
         protected override void OnDeactivate(EventArgs e)
         {
             base.OnDeactivate(e);
-            time.Enabled = false;
-            time.Enabled = true;
+            hideTimer.Enabled = false;
+            hideTimer.Enabled = true;
         }
 
         protected override void OnActivated(EventArgs e)
         {
             // Regaining focus before the tick stops the countdown, so the pop-up stays up.
-            time.Enabled = false;
+            hideTimer.Enabled = false;
             base.OnActivated(e);
         }
 
