@@ -14,7 +14,7 @@ namespace BetterSMS.Options
         /// Combo index chosen in Init, so Done rewrites the text size only if the user picked a
         /// different entry.
         /// </summary>
-        int idx1;
+        int initialSizeIndex;
 
         private System.ComponentModel.IContainer components;
         private Label label1;
@@ -47,7 +47,7 @@ namespace BetterSMS.Options
                 default: comboBoxFontBody.SelectedIndex = 2; break;
 
             }
-            idx1 = comboBoxFontBody.SelectedIndex;
+            initialSizeIndex = comboBoxFontBody.SelectedIndex;
 
             checkBoxWarnURL.Checked = (bool)GlobalOptions.warnURLNavigation;
             checkBoxEmoticons.Checked = (bool)GlobalOptions.showGraphEmos;
@@ -72,7 +72,7 @@ namespace BetterSMS.Options
         {
             // Compares indexes, not sizes, so an unlisted stored size is not overwritten just by
             // opening the page.
-            if (idx1 != comboBoxFontBody.SelectedIndex)
+            if (initialSizeIndex != comboBoxFontBody.SelectedIndex)
             {
                 switch (comboBoxFontBody.SelectedIndex)
                 {

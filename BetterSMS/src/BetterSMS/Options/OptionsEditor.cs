@@ -8,7 +8,7 @@ namespace BetterSMS.Options
         /// Holds the combo index shown by Init, so Done saves the text size only when the user
         /// picks a different one.
         /// </summary>
-        private int idx2;
+        private int initialSizeIndex;
 
         public OptionsEditor()
         {
@@ -42,14 +42,14 @@ namespace BetterSMS.Options
                     comboBoxFontEditor.SelectedIndex = 1;
                     break;
             }
-            idx2 = comboBoxFontEditor.SelectedIndex;
+            initialSizeIndex = comboBoxFontEditor.SelectedIndex;
 
             checkBoxAutoSIP.Checked = GlobalOptions.conversAutoSIP;
         }
 
         public void Done()
         {
-            if (idx2 != comboBoxFontEditor.SelectedIndex)
+            if (initialSizeIndex != comboBoxFontEditor.SelectedIndex)
             {
                 // This must stay the inverse of the mapping in Init, or reopening the options
                 // shows a different size.
