@@ -285,8 +285,7 @@ namespace BetterSMS
                 switch (e.Response)
                 {
                     case "command1":
-                        Assembly a = Assembly.GetExecutingAssembly();
-                        string appname = a.GetName().CodeBase;
+                        string appname = Assembly.GetExecutingAssembly().GetName().CodeBase;
                         // Starts this same executable again, by its own assembly path, to bring
                         // the app forward.
                         Process.Start(appname, "");

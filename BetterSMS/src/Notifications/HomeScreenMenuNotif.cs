@@ -79,8 +79,7 @@ namespace Notifications
             // Contacts data is null unless Setup succeeded, so nothing is written before then.
             if (dateToStoreSoftKeyContacts != null && data != null)
             {
-                Encoding uc = Encoding.Unicode;
-                String s = uc.GetString(data, 0, data.Length);
+                String s = Encoding.Unicode.GetString(data, 0, data.Length);
                 if (s.IndexOf("MSINBOX")!=-1 && s.IndexOf("SMS")!=-1)
                 {
                     WriteMostRecentEvent(dateToStoreSoftKeyContacts);
@@ -127,10 +126,7 @@ namespace Notifications
             temp = filepath.ToCharArray();
             temp.CopyTo(buff, 4+label.Length+1);
             
-           Encoding uc = Encoding.Unicode;
-           byte[] ucBuff = uc.GetBytes(buff);
-
-           return ucBuff;
+           return Encoding.Unicode.GetBytes(buff);
         }
 
         //read from registry 

@@ -210,8 +210,7 @@ namespace BetterSMS.Options
             if (shortcutExists)
                 return;
 
-            Assembly asm = Assembly.GetExecutingAssembly();
-            string path = asm.Location;
+            string path = Assembly.GetExecutingAssembly().Location;
 
             // Quoted so that a path containing spaces stays one argument.
             if (!Aygshell.SHCreateShortcut(Link, "\"" + path + "\""))
