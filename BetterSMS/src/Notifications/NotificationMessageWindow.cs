@@ -86,16 +86,16 @@ namespace Notifications
                     // Only the low word of WParam is used. Its high byte is the notification id
                     // and its low byte picks the key. For example, 0x0501 gives id 5 and the right
                     // soft key.
-                    uint fromPointer = (uint)m.WParam.ToInt64() & 0xFFFF;
+                    uint commandId = (uint)m.WParam.ToInt64() & 0xFFFF;
                     // Ids are read as 8 bits here, so a notification keyed above 255 is never
                     // matched by a soft-key command.
-                    int id = (int)(fromPointer >>8);
-                    byte numberOfValidBits = (byte)(fromPointer & 0xFF);
+                    int id = (int)(commandId >>8);
+                    byte softKey = (byte)(commandId & 0xFF);
                     if (m_notifications.ContainsKey(id))
                     {
                         NotificationWithSoftKeys notification = m_notifications[id];
                         // 0 means the left soft key. Any other value goes to the right soft key.
-                        if (numberOfValidBits == 0)
+                        if (softKey == 0)
                         {
                             //leftsoftkey
                             notification.OnLeftSoftKeyClick(EventArgs.Empty);
