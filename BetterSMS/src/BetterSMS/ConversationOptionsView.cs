@@ -27,7 +27,7 @@ namespace BetterSMS
         /// Combo indices at the moment the dialog opened, compared on Done to decide whether
         /// anything changed.
         /// </summary>
-        int idx1, idx2;
+        int initialBodySizeIndex, initialEditorSizeIndex;
 
         protected override void Dispose(bool disposing)
         {
@@ -174,7 +174,7 @@ namespace BetterSMS
                     comboBoxFontBody.SelectedIndex = 2;
                     break;
             }
-            idx1 = comboBoxFontBody.SelectedIndex;
+            initialBodySizeIndex = comboBoxFontBody.SelectedIndex;
             switch (GlobalOptions.conversEditorTxtSize)
             {
                 case 11:
@@ -193,7 +193,7 @@ namespace BetterSMS
                     comboBoxFontEditor.SelectedIndex = 1;
                     break;
             }
-            idx2 = comboBoxFontEditor.SelectedIndex;
+            initialEditorSizeIndex = comboBoxFontEditor.SelectedIndex;
             checkBoxWarnURL.Checked = GlobalOptions.warnURLNavigation;
             checkBoxAutoSIP.Checked = GlobalOptions.conversAutoSIP;
             // Checked and shown only after the saved value is loaded.
@@ -205,8 +205,8 @@ namespace BetterSMS
         {
             // Nothing is written when no control differs from its starting value, so pressing Done
             // without changes leaves the registry as it was.
-            if (idx1 != comboBoxFontBody.SelectedIndex ||
-                idx2 != comboBoxFontEditor.SelectedIndex ||
+            if (initialBodySizeIndex != comboBoxFontBody.SelectedIndex ||
+                initialEditorSizeIndex != comboBoxFontEditor.SelectedIndex ||
                 GlobalOptions.warnURLNavigation != checkBoxWarnURL.Checked ||
                 GlobalOptions.conversAutoSIP != checkBoxAutoSIP.Checked)
             {
