@@ -102,7 +102,7 @@ namespace BetterSMS
 		[XmlIgnore]
 		public static bool blackAndWhite;
 		
-        private static ColorChangeHandler al = null;
+        private static ColorChangeHandler colorChangeHandlers = null;
 		[XmlIgnore]
 		public static Color buttonInactTop;
 		[XmlIgnore]
@@ -117,9 +117,9 @@ namespace BetterSMS
         public static event ColorChangeHandler colorChangeEvent
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add {al += value;}
+            add {colorChangeHandlers += value;}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove {al -= value;}
+            remove {colorChangeHandlers -= value;}
         }
 		
 		/// <summary>
@@ -348,8 +348,8 @@ namespace BetterSMS
 		public static void RefreshAndNotify()
 		{
 			Refresh();
-			if (al != null)
-				al();
+			if (colorChangeHandlers != null)
+				colorChangeHandlers();
 		}
 		
 		/// <summary>
