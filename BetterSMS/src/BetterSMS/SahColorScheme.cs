@@ -395,8 +395,8 @@ namespace BetterSMS
 		/// </summary>
 		private static void SetDefaultBlack()
 		{
-			double brighterHue;
-			ColorSpace.WMBaseHueToHue((int)GlobalOptions.baseHue, out brighterHue, out blackAndWhite);
+			double themeHue;
+			ColorSpace.WMBaseHueToHue((int)GlobalOptions.baseHue, out themeHue, out blackAndWhite);
 			double normalHue, saturation;
 
 			HSL HighlightColor = ColorSpace.ColorToHSL(SystemColors.Highlight);
@@ -408,7 +408,7 @@ namespace BetterSMS
 			blackAndWhite = HighlightColor.Saturation == 0;
 			
 			rightGenGrad = Color.Black;
-			leftGenGrad = ColorSpace.HSLtoColor(new HSL(brighterHue, 0, 0.15));
+			leftGenGrad = ColorSpace.HSLtoColor(new HSL(themeHue, 0, 0.15));
 			contactSeperator = leftGenGrad;
 			contactStartGrad = ColorSpace.HSLtoColor(new HSL(normalHue, saturation, 0.35));
 			contactEndGrad = ColorSpace.HSLtoColor(new HSL(normalHue, saturation, 0.15));
@@ -443,9 +443,9 @@ namespace BetterSMS
 				contactBarOutBkgGrayed = ColorSpace.HSLtoColor(new HSL(normalHue, 0, 0.18));
 			}
 			
-			sortBarGrad1 = ColorSpace.HSLtoColor(new HSL(brighterHue, blackAndWhite? 0:0.79, 0.16));
-			sortBarGrad2 = ColorSpace.HSLtoColor(new HSL(brighterHue, blackAndWhite? 0:0.78, 0.36));
-			sortBarGrad3 = ColorSpace.HSLtoColor(new HSL(brighterHue, blackAndWhite? 0:0.78, 0.16));
+			sortBarGrad1 = ColorSpace.HSLtoColor(new HSL(themeHue, blackAndWhite? 0:0.79, 0.16));
+			sortBarGrad2 = ColorSpace.HSLtoColor(new HSL(themeHue, blackAndWhite? 0:0.78, 0.36));
+			sortBarGrad3 = ColorSpace.HSLtoColor(new HSL(themeHue, blackAndWhite? 0:0.78, 0.16));
 			// Keeps the conversation background dark. A bright window frame colour is swapped for
 			// black.
 			if(ColorSpace.IsColorBright(SystemColors.WindowFrame))
@@ -485,7 +485,7 @@ namespace BetterSMS
 			editorBkg = Color.FromArgb(235, 235, 235);
 			editorText = Color.Black;
 			editorStatusBkg = editorBkg;
-			editorStatusText = ColorSpace.HSLtoColor(new HSL(brighterHue, 0, 0.38));
+			editorStatusText = ColorSpace.HSLtoColor(new HSL(themeHue, 0, 0.38));
 		}
 
 		/// <summary>
@@ -494,8 +494,8 @@ namespace BetterSMS
 		/// </summary>
 		private static void SetDefaultWhite()
 		{
-			double dullerHue;
-			ColorSpace.WMBaseHueToHue((int)GlobalOptions.baseHue, out dullerHue, out blackAndWhite);
+			double themeHue;
+			ColorSpace.WMBaseHueToHue((int)GlobalOptions.baseHue, out themeHue, out blackAndWhite);
 			double normalHue, saturation;
 			
 			HSL HighlightColor = ColorSpace.ColorToHSL(SystemColors.Highlight);
@@ -505,7 +505,7 @@ namespace BetterSMS
 			// As in the dark scheme, this replaces the flag from WMBaseHueToHue.
 			blackAndWhite = HighlightColor.Saturation == 0;
 			
-			rightGenGrad = ColorSpace.HSLtoColor(new HSL(dullerHue, 0, 0.85));
+			rightGenGrad = ColorSpace.HSLtoColor(new HSL(themeHue, 0, 0.85));
 			leftGenGrad = Color.White;
 			contactSeperator = leftGenGrad;
 			contactStartGrad = ColorSpace.HSLtoColor(new HSL(normalHue, saturation, 0.35));
@@ -539,8 +539,8 @@ namespace BetterSMS
 				contactBarOutText = Color.White;
 			}
 			
-			sortBarGrad1 = ColorSpace.HSLtoColor(new HSL(dullerHue, blackAndWhite? 0:0.79, 0.16));
-			sortBarGrad2 = ColorSpace.HSLtoColor(new HSL(dullerHue, blackAndWhite? 0:0.78, 0.36));
+			sortBarGrad1 = ColorSpace.HSLtoColor(new HSL(themeHue, blackAndWhite? 0:0.79, 0.16));
+			sortBarGrad2 = ColorSpace.HSLtoColor(new HSL(themeHue, blackAndWhite? 0:0.78, 0.36));
 			// The third sort bar stop copies the first, so the gradient starts and ends on the
 			// same colour.
 			sortBarGrad3 = sortBarGrad1;
@@ -579,7 +579,7 @@ namespace BetterSMS
 			editorBkg = Color.FromArgb(235, 235, 235);
 			editorText = Color.Black;
 			editorStatusBkg = editorBkg;
-			editorStatusText = ColorSpace.HSLtoColor(new HSL(dullerHue, 0, 0.38));
+			editorStatusText = ColorSpace.HSLtoColor(new HSL(themeHue, 0, 0.38));
 		}
 
 		/// <summary>
