@@ -438,13 +438,13 @@ namespace BetterSMS
         public static void Save(LocalString ls, string filename)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(LocalString));
-            TextWriter FileStream = null;
+            TextWriter textWriter = null;
             try
             {
                 // Failures in opening or writing are shown to the user and not rethrown, so the
                 // caller cannot tell whether the save succeeded.
-                FileStream = new StreamWriter(filename);
-                serializer.Serialize(FileStream, ls);
+                textWriter = new StreamWriter(filename);
+                serializer.Serialize(textWriter, ls);
             }
             catch (Exception e)
             {
@@ -455,8 +455,8 @@ namespace BetterSMS
             {
                 // The writer is closed even after a serialization error, so the file is not left
                 // locked. It may be left partly written.
-                if (FileStream != null)
-                    FileStream.Close();
+                if (textWriter != null)
+                    textWriter.Close();
             }
         }
 
