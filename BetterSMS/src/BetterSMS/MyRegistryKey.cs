@@ -32,9 +32,9 @@ namespace BetterSMS
                 if (value.GetType() == typeof(bool))
                 {
                     if ((bool)value == true)
-                        return (int)1;
+                        return 1;
                     else
-                        return (int)0;
+                        return 0;
                 }
                 return value;
             }

@@ -396,7 +396,7 @@ namespace BetterSMS
 		private static void SetDefaultBlack()
 		{
 			double themeHue;
-			ColorSpace.WMBaseHueToHue((int)GlobalOptions.baseHue, out themeHue, out blackAndWhite);
+			ColorSpace.WMBaseHueToHue(GlobalOptions.baseHue, out themeHue, out blackAndWhite);
 			double normalHue, saturation;
 
 			HSL HighlightColor = ColorSpace.ColorToHSL(SystemColors.Highlight);
@@ -495,7 +495,7 @@ namespace BetterSMS
 		private static void SetDefaultWhite()
 		{
 			double themeHue;
-			ColorSpace.WMBaseHueToHue((int)GlobalOptions.baseHue, out themeHue, out blackAndWhite);
+			ColorSpace.WMBaseHueToHue(GlobalOptions.baseHue, out themeHue, out blackAndWhite);
 			double normalHue, saturation;
 			
 			HSL HighlightColor = ColorSpace.ColorToHSL(SystemColors.Highlight);
@@ -596,7 +596,7 @@ namespace BetterSMS
 			{
 				UInt32 colorInt= UInt32.Parse(str.Substring(1), System.Globalization.NumberStyles.AllowHexSpecifier);
 				// The sum never overflows, because six hex digits stay below 0x01000000.
-				colorInt = (UInt32)(colorInt + 4278190080);
+				colorInt = colorInt + 4278190080;
 				color = Color.FromArgb((int)colorInt);
 			}
 			else if (str != "default")
