@@ -680,7 +680,7 @@ namespace BetterSMS
 			try
 			{
 				fileStream = new FileStream(filename, FileMode.Open);
-				SahColorScheme scheme = (SahColorScheme)serializer.Deserialize(fileStream);
+				serializer.Deserialize(fileStream);
 			}
 			catch(Exception e)
 			{

@@ -212,9 +212,7 @@ namespace BetterSMS
 
         public static string GetAppPath()
         {
-            Assembly assem = Assembly.GetExecutingAssembly();
-            String codeBase = assem.Location;
-            return Path.GetDirectoryName(codeBase);
+            return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         }
 
         /// <summary>
