@@ -48,11 +48,11 @@ namespace BetterSMS
         /// <summary>
         /// SmsFilter index: all, only from me, only to me.
         /// </summary>
-        public static MyRegistryKey smsViewFilter = new MyRegistryKey("SmsViewFilter", 0, false);
+        public static MyRegistryKey smsViewFilter = new MyRegistryKey("SmsViewFilter", (int)SmsFilter.ALL, false);
         /// <summary>
         /// 0 most items, 1 alphabetical, 2 most recent (SortContactsType).
         /// </summary>
-        public static MyRegistryKey contactsSortOrder = new MyRegistryKey("ContactsSortOrder", 2, false);
+        public static MyRegistryKey contactsSortOrder = new MyRegistryKey("ContactsSortOrder", (int)ContactsSortOrder.ByIncomingTime, false);
         /// <summary>
         /// Date of the first run, kept for Trial as yyyy-MM-dd.
         /// </summary>
