@@ -109,8 +109,8 @@ namespace BetterSMS
                 case WM_HOTKEY:
                     // WM_HOTKEY carries the modifiers in the low word of lParam and the virtual
                     // key in the high word. MOD_KEYUP is set on release.
-                    vk = Utils.GetHiWord((int)lparam);
-                    mod = Utils.GetLoWord((int)lparam);
+                    vk = Utils.GetHiWord(lparam);
+                    mod = Utils.GetLoWord(lparam);
                     e = new KeyPressEventArgsEx((char)vk);
 
                     if ((mod & MOD_KEYUP) != 0)

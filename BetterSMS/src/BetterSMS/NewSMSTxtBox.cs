@@ -70,9 +70,9 @@ namespace BetterSMS
             }
             // A Win32 colour value is packed as 0x00BBGGRR. For example R=0x12, G=0x34, B=0x56
             // gives 0x563412.
-            bkgBrushColor = (int)(SahColorScheme.editorBkg.B << 16) + (SahColorScheme.editorBkg.G << 8) + (int)SahColorScheme.editorBkg.R;
+            bkgBrushColor = (SahColorScheme.editorBkg.B << 16) + (SahColorScheme.editorBkg.G << 8) + (int)SahColorScheme.editorBkg.R;
             bkgBrush = Win32GDI.CreateSolidBrush(bkgBrushColor);
-            textColor = (int)(SahColorScheme.editorText.B << 16) + (SahColorScheme.editorText.G << 8) + (int)SahColorScheme.editorText.R;
+            textColor = (SahColorScheme.editorText.B << 16) + (SahColorScheme.editorText.G << 8) + (int)SahColorScheme.editorText.R;
         }
 
         public NewSMSTxtBox(Form parent) : base()
@@ -366,11 +366,11 @@ namespace BetterSMS
                 case 0x0005: // WM_SIZE
                     // In WM_SIZE, lParam holds the width in the low word and the height in the
                     // high word.
-                    int height = ((int)lParam >> 16);
-                    res = Win32Window.CallWindowProc(oldWndProc, hWnd, msg, wParam, (int)lParam);
+                    int height = (lParam >> 16);
+                    res = Win32Window.CallWindowProc(oldWndProc, hWnd, msg, wParam, lParam);
                     // After the default handling, the text area is inset by SPACE_FOR_BORDER at
                     // the top, left and bottom.
-                    Win32GDI.RECT rect = new Win32GDI.RECT(SPACE_FOR_BORDER, SPACE_FOR_BORDER, ((int)lParam & 0xFFFF), height - SPACE_FOR_BORDER);
+                    Win32GDI.RECT rect = new Win32GDI.RECT(SPACE_FOR_BORDER, SPACE_FOR_BORDER, (lParam & 0xFFFF), height - SPACE_FOR_BORDER);
                     Win32Window.SendMessage(hWnd, EM_SETRECT, 0, ref rect);
                     break;
                 case 0x0007: // WM_SETFOCUS

@@ -14,7 +14,7 @@ namespace Gfx
         public static unsafe void ApplyColorsBaseOnAlpha(Byte* bmpPtr, int count, System.Drawing.Color apply, System.Drawing.Color background)
         {
             double LA;
-            for (int i = 0; i < (int)count; i++)
+            for (int i = 0; i < count; i++)
             {
                 // Alpha must be read before the loop body overwrites it with 255.
                 LA = *(bmpPtr + 3) / 255d;
@@ -37,7 +37,7 @@ namespace Gfx
             // (4 bytes) at a time.
             bmpPtr += 3;
             maskPtr += 3;
-            for (int i = 0; i < (int)count; i++)
+            for (int i = 0; i < count; i++)
             {
                 *bmpPtr = *maskPtr;
                 bmpPtr += 4;
@@ -48,7 +48,7 @@ namespace Gfx
         public static unsafe void MaskOnBackground(Byte* bmpPtr, Byte* maskPtr, int count, System.Drawing.Color background)
         {
             double LA;
-            for (int i = 0; i < (int)count; i++)
+            for (int i = 0; i < count; i++)
             {
                 // The mask's first byte, inverted, weights the background: mask 0 gives the
                 // background colour and 255 keeps the pixel. The 2-byte step leaves the bitmap's
@@ -86,7 +86,7 @@ namespace Gfx
         public static unsafe void BlendOverlay(Byte* image1Ptr, Byte* image2Ptr, int count)
         {
             double LA;
-            for (int i = 0; i < (int)count; i++)
+            for (int i = 0; i < count; i++)
             {
                 // The overlay result is faded in by image2's alpha. Only B, G and R of image1
                 // change; its alpha byte is skipped.
@@ -111,7 +111,7 @@ namespace Gfx
         public static unsafe void SetAlpha(IntPtr adress, int count, Byte alpha)
         {
             Byte* bmpPtrA = (Byte*)adress + 3;
-            for (int i = 0; i < (int)count; i++)
+            for (int i = 0; i < count; i++)
             {
                 *bmpPtrA = alpha;
                 bmpPtrA += 4;
@@ -142,7 +142,7 @@ namespace Gfx
         public static unsafe void BlendNormal(Byte* image1Ptr, Byte* image2Ptr, int count)
         {
             double LA;
-            for (int i = 0; i < (int)count; i++)
+            for (int i = 0; i < count; i++)
             {
                 // image2's alpha sets how much of its colour replaces image1's. image1's alpha
                 // byte is never written.
@@ -168,7 +168,7 @@ namespace Gfx
             image1Ptr += 3;
             Byte image1A = 0;
             double alphaD = alpha / 255d;
-            for (int i = 0; i < (int)count; i++)
+            for (int i = 0; i < count; i++)
             {
                 image1A = *image1Ptr;
                 if (image1A > 0)
@@ -185,7 +185,7 @@ namespace Gfx
         public static unsafe void Invers(Byte* image1Ptr, int count)
         {
             Byte image1A = 0;
-            for (int i = 0; i < (int)count; i++)
+            for (int i = 0; i < count; i++)
             {
                 image1A = *image1Ptr;
                 *image1Ptr = (Byte)(255 - image1A);
