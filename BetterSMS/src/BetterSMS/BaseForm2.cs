@@ -126,9 +126,9 @@ namespace BetterSMS
                     if (handled && vk == VK_TBACK && e.repressVK_BACK)
                     {
                         if ((mod & MOD_KEYUP) != 0)
-                            Win32Key.keybd_event(VK_BACK, 0, 2, UIntPtr.Zero);
+                            Win32Key.keybd_event(VK_BACK, 0, Win32Key.KEYEVENTF_KEYUP, UIntPtr.Zero);
                         else
-                            Win32Key.keybd_event(VK_BACK, 0, 4, UIntPtr.Zero);
+                            Win32Key.keybd_event(VK_BACK, 0, Win32Key.KEYEVENTF_SILENT, UIntPtr.Zero);
                     }
 
                     // Handled hotkeys return 0 and never reach the original procedure.

@@ -343,7 +343,7 @@ namespace BetterSMS
 
             // -4 is GWL_WNDPROC. The previous procedure is kept so every message can be forwarded
             // to it and restored on Unhook.
-            oldWndProc = Win32Window.SetWindowLong(hwndEdit, -4, Marshal.GetFunctionPointerForDelegate(newWndProc));
+            oldWndProc = Win32Window.SetWindowLong(hwndEdit, (int)SetWindowLongParam.GWL_WNDPROC, Marshal.GetFunctionPointerForDelegate(newWndProc));
         }
 
         public void Unhook()
@@ -352,7 +352,7 @@ namespace BetterSMS
             if (hwndEdit == IntPtr.Zero)
                 throw new InvalidOperationException(
                     "Handle for control has not been created");
-            Win32Window.SetWindowLong(hwndEdit, -4, oldWndProc);
+            Win32Window.SetWindowLong(hwndEdit, (int)SetWindowLongParam.GWL_WNDPROC, oldWndProc);
         }
 
         /// <summary>
@@ -392,7 +392,7 @@ namespace BetterSMS
                 case 0x0100: // WM_KEYDOWN
                     // Any key press ends IME composition tracking.
                     imeComposition = false;
-                    if (wParam == 38) // VK_UP
+                    if (wParam == (uint)Keys.Up) // VK_UP
                     {
                         int currLine = CurrentLineNo();
                     res = Win32Window.CallWindowProc(oldWndProc, hWnd, msg, wParam, lParam);
