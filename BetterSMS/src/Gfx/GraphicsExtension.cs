@@ -117,11 +117,11 @@ namespace Gfx
         {
             // The red and blue channels are swapped on purpose: COLORREF keeps red in the low
             // byte, so for (R=255, G=0, B=0) colorref works out to 0x0000FF.
-            uint blue = color.R;
+            uint red = color.R;
             uint green = color.G;
-            uint red = color.B;
+            uint blue = color.B;
 
-            uint colorref = (red << 16) + (green << 8) + blue;
+            uint colorref = (blue << 16) + (green << 8) + red;
 
             IntPtr hdc = gfx.GetHdc();
             // Pen style 2 is a dashed, 1-pixel pen.
