@@ -160,38 +160,38 @@ namespace Gfx
 		
 		public static Bitmap CreateBmpFromWindow(Form form)
 		{
-			IntPtr hDC = form.Handle;
-			IntPtr CompatibleDCHandle = IntPtr.Zero;
-			IntPtr HdcDesktopCompat = IntPtr.Zero;
-			IntPtr HdcCompatBmp = IntPtr.Zero;
+			IntPtr hWnd = form.Handle;
+			IntPtr WindowDC = IntPtr.Zero;
+			IntPtr HdcWindowCompat = IntPtr.Zero;
+			IntPtr CompatBmp = IntPtr.Zero;
 			IntPtr previousCompatBmp;
 			Bitmap bmp = null;
 
 			try
 			{
-				CompatibleDCHandle = Win32.Win32GDI.GetDC(hDC);
-				HdcDesktopCompat = Win32.Win32GDI.CreateCompatibleDC(CompatibleDCHandle);
+				WindowDC = Win32.Win32GDI.GetDC(hWnd);
+				HdcWindowCompat = Win32.Win32GDI.CreateCompatibleDC(WindowDC);
 				// The size is the form's client area (the whole form on the phone), starting at the
 				// DC origin.
-				HdcCompatBmp = Win32.Win32GDI.CreateCompatibleBitmap(CompatibleDCHandle, form.ClientSize.Width, form.ClientSize.Height);
-				previousCompatBmp = Win32.Win32GDI.SelectObject(HdcDesktopCompat, HdcCompatBmp);
+				CompatBmp = Win32.Win32GDI.CreateCompatibleBitmap(WindowDC, form.ClientSize.Width, form.ClientSize.Height);
+				previousCompatBmp = Win32.Win32GDI.SelectObject(HdcWindowCompat, CompatBmp);
 
-				Win32.Win32GDI.BitBlt(HdcDesktopCompat, 0, 0, form.ClientSize.Width, form.ClientSize.Height,
-					CompatibleDCHandle, 0, 0, Win32.Win32GDI.CopyPixelOperation.SRCCOPY);
+				Win32.Win32GDI.BitBlt(HdcWindowCompat, 0, 0, form.ClientSize.Width, form.ClientSize.Height,
+					WindowDC, 0, 0, Win32.Win32GDI.CopyPixelOperation.SRCCOPY);
 
 				// now select the previously selected object back into the DC before deleting.
-				Win32.Win32GDI.SelectObject(HdcDesktopCompat, previousCompatBmp);
+				Win32.Win32GDI.SelectObject(HdcWindowCompat, previousCompatBmp);
 				// FromHbitmap copies the pixels, so the GDI bitmap can be deleted in finally.
-				bmp = Image.FromHbitmap(HdcCompatBmp);
+				bmp = Image.FromHbitmap(CompatBmp);
 			}
 			finally
 			{
-				if (HdcCompatBmp != IntPtr.Zero)
-					Win32.Win32GDI.DeleteObject(HdcCompatBmp); 
-				if (HdcDesktopCompat != IntPtr.Zero)
-					Win32.Win32GDI.DeleteDC(HdcDesktopCompat); 
-				if (CompatibleDCHandle != IntPtr.Zero)
-					Win32.Win32GDI.ReleaseDC(hDC, CompatibleDCHandle); 
+				if (CompatBmp != IntPtr.Zero)
+					Win32.Win32GDI.DeleteObject(CompatBmp); 
+				if (HdcWindowCompat != IntPtr.Zero)
+					Win32.Win32GDI.DeleteDC(HdcWindowCompat); 
+				if (WindowDC != IntPtr.Zero)
+					Win32.Win32GDI.ReleaseDC(hWnd, WindowDC); 
 			}
 			return bmp;
 		}
@@ -200,7 +200,7 @@ namespace Gfx
 		{
 			IntPtr ScreenDC = IntPtr.Zero;
 			IntPtr HdcDesktopCompat = IntPtr.Zero;
-			IntPtr HdcCompatBmp = IntPtr.Zero;
+			IntPtr CompatBmp = IntPtr.Zero;
 			IntPtr prevBmp;
 			Bitmap bmp = null;
 			// Sizes the capture from the system screen metrics.
@@ -208,29 +208,29 @@ namespace Gfx
 				BetterSMS.Metrics.GetSystemMetrics(BetterSMS.Metrics.SystemMetrics.SM_CXSCREEN), 
 				BetterSMS.Metrics.GetSystemMetrics(BetterSMS.Metrics.SystemMetrics.SM_CYSCREEN));
 
-			IntPtr newHdcDC = IntPtr.Zero;
+			IntPtr hWnd = IntPtr.Zero;
 			try
 			{
 				ScreenDC = Win32.Win32GDI.GetDC(IntPtr.Zero);
 				HdcDesktopCompat = Win32.Win32GDI.CreateCompatibleDC(ScreenDC);
-				HdcCompatBmp = Win32.Win32GDI.CreateCompatibleBitmap(ScreenDC, rect.Width, rect.Height);
-				prevBmp = Win32.Win32GDI.SelectObject(HdcDesktopCompat, HdcCompatBmp);
+				CompatBmp = Win32.Win32GDI.CreateCompatibleBitmap(ScreenDC, rect.Width, rect.Height);
+				prevBmp = Win32.Win32GDI.SelectObject(HdcDesktopCompat, CompatBmp);
 
 				Win32.Win32GDI.BitBlt(HdcDesktopCompat, 0, 0, rect.Width, rect.Height,
 					ScreenDC, 0, 0, Win32.Win32GDI.CopyPixelOperation.SRCCOPY);
 
 				// now select the previously selected object back into the DC before deleting.
 				Win32.Win32GDI.SelectObject(HdcDesktopCompat, prevBmp);
-				bmp = Image.FromHbitmap(HdcCompatBmp);
+				bmp = Image.FromHbitmap(CompatBmp);
 			}
 			finally
 			{
-				if (HdcCompatBmp != IntPtr.Zero)
-					Win32.Win32GDI.DeleteObject(HdcCompatBmp); 
+				if (CompatBmp != IntPtr.Zero)
+					Win32.Win32GDI.DeleteObject(CompatBmp); 
 				if (HdcDesktopCompat != IntPtr.Zero)
 					Win32.Win32GDI.DeleteDC(HdcDesktopCompat); 
 				if (ScreenDC != IntPtr.Zero)
-					Win32.Win32GDI.ReleaseDC(newHdcDC, ScreenDC); 
+					Win32.Win32GDI.ReleaseDC(hWnd, ScreenDC); 
 			}
 			return bmp;
 		}
