@@ -223,8 +223,7 @@ namespace BetterSMS
         {
             get 
             {
-                IntPtr hwnd = Win32Window.GetFocus();
-                return (hwnd == hwndEdit);
+                return (Win32Window.GetFocus() == hwndEdit);
             }
         }
 

@@ -126,12 +126,7 @@ namespace Gfx
             double B1 = (double)B;
             double L1 = (double)L;
 
-            double aa = 1 - LA;
-            double bb = L1 * LA;
-            double c = aa * B1;
-            double d = bb + c;
-
-            return (Byte)(d);
+            return (Byte)(L1 * LA + (1 - LA) * B1);
         }
 
         /// <summary>
