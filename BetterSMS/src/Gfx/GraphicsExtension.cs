@@ -67,9 +67,9 @@ namespace Gfx
             // is saved first and returned after the release.
             IntPtr hdc = gr.GetHdc();
             //Draw the gradient
-            bool fns = Win32GDI.GradientFill(hdc, tvcVertextes, (uint)tvcVertextes.Length, gRect, (uint)gRect.Length, (uint)fillDir);
+            bool result = Win32GDI.GradientFill(hdc, tvcVertextes, (uint)tvcVertextes.Length, gRect, (uint)gRect.Length, (uint)fillDir);
             gr.ReleaseHdc(hdc);
-            return fns;
+            return result;
         }
 
 
