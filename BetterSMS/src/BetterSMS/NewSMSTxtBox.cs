@@ -340,7 +340,7 @@ namespace BetterSMS
                 throw new InvalidOperationException(
                     "Handle for control has not been created");
 
-            // -4 is GWL_WNDPROC. The previous procedure is kept so every message can be forwarded
+            // The previous procedure is kept so every message can be forwarded
             // to it and restored on Unhook.
             oldWndProc = Win32Window.SetWindowLong(hwndEdit, (int)SetWindowLongParam.GWL_WNDPROC, Marshal.GetFunctionPointerForDelegate(newWndProc));
         }
