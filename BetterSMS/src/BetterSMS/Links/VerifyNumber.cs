@@ -33,7 +33,7 @@ namespace BetterSMS.Links
         {
             // The compose form gets the edited text box content, not the number passed to the
             // constructor.
-            MessagingApplication.DisplayComposeForm(((Account)Program.outlook.SmsAccount).Name, textBoxNumber.Text, "");
+            MessagingApplication.DisplayComposeForm(Program.outlook.SmsAccount.Name, textBoxNumber.Text, "");
             Close();
         }
 
