@@ -33,9 +33,7 @@ namespace BetterSMS.ConversationScreen
         {
             
             // FiltrPhone1 shows when talks are included, FiltrPhone2 otherwise.
-            IImage iImg = iimageArr[GlobalOptions.includeTalks ? 0 : 1];
-
-            OverlayPaintAlpha(gfx, iImg, imageInfo, this.Bounds);
+            OverlayPaintAlpha(gfx, iimageArr[GlobalOptions.includeTalks ? 0 : 1], imageInfo, this.Bounds);
         }
         
         public override byte InitialAlpha
