@@ -198,8 +198,7 @@ namespace BetterSMS.ConversationScreen
 			}
 			else
 			{
-				path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
-				String baseDir = path;
+				String baseDir = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 				path = baseDir + "\\" + string.Join("_", myContact.Name.Split(Path.GetInvalidFileNameChars())) + " " + DateTime.Now.ToString("yy-MM-dd HH.mm") + (checkBoxHTML.Checked ? ".htm" : ".txt");
 				result = Archives.ExportToFile(myContact, checkBoxHTML.Checked, checkIncludeTalks.Checked, comboBoxSMSFilter.SelectedIndex, path);
 				if (result)
