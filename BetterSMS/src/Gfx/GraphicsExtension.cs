@@ -292,7 +292,7 @@ namespace Gfx
             {
                 // Offset +3 is the alpha byte of a 32-bit pixel; each step of 4 goes on to the
                 // next pixel.
-                dstPtr = ((byte*)dstBmpData.Scan0 + y * dstBmpData.Stride + bound * 4 + 3);
+                dstPtr = (byte*)dstBmpData.Scan0 + y * dstBmpData.Stride + bound * 4 + 3;
                 for (int x = bound; x < dstBmpData.Width; ++x)
                 {
 
@@ -306,7 +306,7 @@ namespace Gfx
             // bottom-right square.
             for (int y = heightBound; y < dstBmpData.Height; ++y)
             {
-                dstPtr = ((byte*)dstBmpData.Scan0 + y * dstBmpData.Stride + 3);
+                dstPtr = (byte*)dstBmpData.Scan0 + y * dstBmpData.Stride + 3;
                 for (int x = 0; x < bound; ++x)
                 {
                     *dstPtr = 0;
@@ -338,7 +338,7 @@ namespace Gfx
                     for (int y = 0; y < dst.Height; ++y)
                     {
 
-                        dstPtr = ((byte*)dstBmpData.Scan0 + ((dst.Y + y) * dstBmpData.Stride) + dst.X * 4 + 3);
+                        dstPtr = (byte*)dstBmpData.Scan0 + ((dst.Y + y) * dstBmpData.Stride) + dst.X * 4 + 3;
                         // maskPtr is reset every row so each row reads the single mask row again.
                         maskPtr = (byte*)MaskBmpData.Scan0;
                         for (int x = 0; x < dst.Width; ++x)
@@ -361,8 +361,8 @@ namespace Gfx
                     byte* dstPtr;
                     for (int y = 0; y < dst.Height; ++y)
                     {
-                        dstPtr = ((byte*)dstBmpData.Scan0 + ((dst.Y + y) * dstBmpData.Stride) + dst.X * 4 + 3);
-                        maskPtr = ((byte*)MaskBmpData.Scan0 + y * MaskBmpData.Stride);
+                        dstPtr = (byte*)dstBmpData.Scan0 + ((dst.Y + y) * dstBmpData.Stride) + dst.X * 4 + 3;
+                        maskPtr = (byte*)MaskBmpData.Scan0 + y * MaskBmpData.Stride;
                         for (int x = 0; x < dst.Width; ++x)
                         {
                             *dstPtr = *maskPtr;
@@ -379,7 +379,7 @@ namespace Gfx
             byte* newDstPtr;
             for (int y = 0; y < dst.Height; ++y)
             {
-                newDstPtr = ((byte*)dstBmpData.Scan0 + ((dst.Y + y) * dstBmpData.Stride) + dst.X * 4 + 3);
+                newDstPtr = (byte*)dstBmpData.Scan0 + ((dst.Y + y) * dstBmpData.Stride) + dst.X * 4 + 3;
                 for (int x = 0; x < dst.Width; ++x)
                 {
                     *newDstPtr = *maskPtr;

@@ -39,11 +39,11 @@ namespace MapiHelper
 
 			byte[] _id1 = (byte[])id1.Value;
 			byte[] _id2 = (byte[])id2.Value;
-			if (_id2.Length < 16 || _id1.Length < 16)
+			if (_id1.Length < 16 || _id2.Length < 16)
 				return false;
 
 			for (int i = 0; i < 16; i++)
-				if (_id2[i] != _id1[i])
+				if (_id1[i] != _id2[i])
 					return false;
 
 			return true;
