@@ -140,13 +140,13 @@ namespace Sensors
 
             switch (oem)
             {
-                case 0:
+                case (int)SENSOR_ORIENTATION.LANDSCAPE:
                     return ScreenOrientation.Angle90;
-                case 1:
+                case (int)SENSOR_ORIENTATION.REVERSE_LANDSCAPE:
                     return ScreenOrientation.Angle270;
-                case 2:
+                case (int)SENSOR_ORIENTATION.PORTRAIT:
                     return ScreenOrientation.Angle0;
-                case 3:
+                case (int)SENSOR_ORIENTATION.UPSIDE_DOWN:
                     return ScreenOrientation.Angle180;
                 default:
                     return SystemSettings.ScreenOrientation;
